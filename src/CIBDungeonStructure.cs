@@ -123,15 +123,15 @@ public class CIBDungeonStructure {
         }
 
         // ゲートを配置する
-        map[outer.x, outer.y] = (int)EBlockType.Gate_normal;
+        map[outer.x, outer.y] = (int)EBlockType.Outer;
         if (!is_inner_most()) {
-            map[inner.x, inner.y] = (int)EBlockType.Gate_secret;
+            map[inner.x, inner.y] = (int)EBlockType.Inner;
         }
         if (eouter != null) {
-            map[eouter.x, eouter.y] = (int)EBlockType.Gate_normal;
+            map[eouter.x, eouter.y] = (int)EBlockType.Outer;
         }
         if (einner != null) {
-            map[einner.x, einner.y] = (int)EBlockType.Gate_secret;
+            map[einner.x, einner.y] = (int)EBlockType.Inner;
         }
     }
 

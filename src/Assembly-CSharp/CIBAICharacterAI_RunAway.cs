@@ -108,8 +108,8 @@ class CIBAICharacterAI_Runaway  : CIBAICharacterAI
 
 		if(!is_recognized())
 		{
-			if(EBlockType.Room == dungeonlayer.mapblocktype(player.x(), player.y()) && 
-                EBlockType.Room == dungeonlayer.mapblocktype(character.x(), character.y()))
+			if(EBlockType.Floor == dungeonlayer.mapblocktype(player.x(), player.y()) && 
+                EBlockType.Floor == dungeonlayer.mapblocktype(character.x(), character.y()))
 			{
 				CIBDungeonRoom p1 = dungeonlayer.dungeonstructure().where_room(character.x(), character.y());
 				CIBDungeonRoom p2 = dungeonlayer.dungeonstructure().where_room(player.x(), player.y());

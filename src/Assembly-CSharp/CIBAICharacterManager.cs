@@ -112,7 +112,7 @@ public class CIBAICharacterManager {
 								x = IBRAND.rand (room.left (y - room.y), room.right (y - room.y));
 						}
 
-						if (!dungeonlayer.is_passable (x, y, (int)EWALKTYPE.REGULAR)) {
+						if (!dungeonlayer.is_passable (x, y, DGNL.PSBL_ANY)) {
 								continue;
 						}
 

@@ -148,17 +148,17 @@ public class CIBDangeonGenerator_Forest : IIBDangeonGenerator
         {
             for (int x = room.left(0) + 1, xe = room.right(0) - 1; x <= xe; x += 2)
             {
-                ds.deploy_item((int)EBlockID.TimberB, x, y);
+                ds.deploy_item((int)EIBObjectID.Tree, x, y);
             }
         }
     }
     private void set_scaredtimber(CIBDungeonStructure ds, CIBDungeonRoom room, int count)
     {
-        ds.deploy_item((int)EBlockID.SacredTimberB, (room.left(0) + room.right(0))/2, (room.top() + room.bottom())/2);
+        ds.deploy_item((int)EIBObjectID.ScaredTree, (room.left(0) + room.right(0))/2, (room.top() + room.bottom())/2);
     }
     private void set_vender(CIBDungeonStructure ds, CIBDungeonRoom room)
     {
-        ds.deploy_item((int)EBlockID.VenderB, (room.left(0) + room.right(0))/2, (room.top() + room.bottom())/2);
+        ds.deploy_item((int)EIBObjectID.Vender, (room.left(0) + room.right(0))/2, (room.top() + room.bottom())/2);
     }
 
 

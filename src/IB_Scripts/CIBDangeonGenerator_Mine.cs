@@ -155,7 +155,7 @@ public class CIBDangeonGenerator_Mine : IIBDangeonGenerator
 
     private void set_vender(CIBDungeonStructure ds, CIBDungeonRoom room)
     {
-        ds.deploy_item((int)EBlockID.VenderB, room.left(0) + 1, room.top()+1);
+        ds.deploy_item((int)EIBObjectID.Vender, room.left(0) + 1, room.top()+1);
     }
 
     CIBDungeonStructure get_structute(List<SIBDangeonGenerator_DropItemManager_exitlayerresult> els, int layer, int monster_count)

@@ -255,10 +255,10 @@ public class CIBAnimationManager : MonoBehaviour , IUITalkText_Notify {
 		{
 			if( damagingchar!=null){
 				if( damagingchar.sprite_index()==0 && damagingchar.loop_count()!=0){
-					if( damagingchar.state()==(int)CCharacterAnim.EState.DEAD){
+					if( damagingchar.state()==CHARACTERANIM.BEDOWN){
 						cam.deletechar( damagingchar.character_id());
 					}else{
-						damagingchar.set_anim(-1,-1,(int)CCharacterAnim.EState.IDLE);
+						damagingchar.set_anim(-1,-1,CHARACTERANIM.WALK);
 						damagingchar.play(-1);
 					}
 				}else{
@@ -270,7 +270,7 @@ public class CIBAnimationManager : MonoBehaviour , IUITalkText_Notify {
 
 			index=character_attack();
 			if( index==-1){
-				player.set_state((int)CCharacterAnim.EState.IDLE);
+				player.set_state(CHARACTERANIM.WALK);
 				animstate=EAnimationState.NONE;
 
 				for( int i=0 ; i < cmds.Count ; i++){
@@ -306,19 +306,19 @@ public class CIBAnimationManager : MonoBehaviour , IUITalkText_Notify {
 						ui.talktextwindow().set_visible(true, false);
 						ui.talktextwindow().talk(csvdictionary.CCSVDictionary.value("devil_goodby"));
 
-						player.set_state((int)CCharacterAnim.EState.IDLE);
+						player.set_state(CHARACTERANIM.WALK);
 						player_attacked=true;
 						ui.pushback_mainmessage( IBTEXT.player_kill(enemychar.characterdata().name(), cmds[index].param2_int()));
 						mcmng.set_mapchip(ibbrave.current_layer());
 
-						damagingchar.set_anim(-1,-1,(int)CCharacterAnim.EState.DEAD);
+						damagingchar.set_anim(-1,-1,CHARACTERANIM.BEDOWN);
 					}else{
-						damagingchar.set_anim(-1,-1,(int)CCharacterAnim.EState.DEAD);
+						damagingchar.set_anim(-1,-1,CHARACTERANIM.BEDOWN);
 						ui.pushback_mainmessage( IBTEXT.player_kill(enemychar.characterdata().name(), cmds[index].param2_int()));
 						mcmng.set_mapchip(ibbrave.current_layer());
 					}
 				}else{
-					damagingchar.set_anim(-1,-1,(int)CCharacterAnim.EState.DAMAGE);
+					damagingchar.set_anim(-1,-1,CHARACTERANIM.DAMAGE);
 					ui.pushback_mainmessage( IBTEXT.player_attack(enemychar.characterdata().name(), cmds[index].param2_int()));
 				}
 
@@ -342,7 +342,7 @@ public class CIBAnimationManager : MonoBehaviour , IUITalkText_Notify {
 				cmds.RemoveAt( index);
 			}
 		}else if( state==(int)CCharacterAnim.ESpriteIndex.IDLE1 && player.loop_count()!=0){
-			player.set_state((int)CCharacterAnim.EState.IDLE);
+			player.set_state(CHARACTERANIM.WALK);
 
 
 			player_attacked=true;
@@ -370,7 +370,7 @@ public class CIBAnimationManager : MonoBehaviour , IUITalkText_Notify {
 			int index=character_attack();
 
 			if( index==-1){
-				player.set_state((int)CCharacterAnim.EState.IDLE);
+				player.set_state(CHARACTERANIM.WALK);
 				animstate=EAnimationState.NONE;
 
 				for( int i=0 ; i < cmds.Count ; i++){
@@ -402,7 +402,7 @@ public class CIBAnimationManager : MonoBehaviour , IUITalkText_Notify {
 
 		if( attackingchar==null){
 			if( player.sprite_index()==(int)CCharacterAnim.ESpriteIndex.IDLE1 && player.loop_count()!=0){
-				player.set_anim(-1,-1,(int)CCharacterAnim.EState.IDLE);
+				player.set_anim(-1,-1,CHARACTERANIM.WALK);
 				player.play(-1);
 
 				int index=character_attack();
@@ -437,13 +437,13 @@ public class CIBAnimationManager : MonoBehaviour , IUITalkText_Notify {
 			if( index!=-1){
 				CIBAICharacter enemychar=(CIBAICharacter)(cmds[index].param1);
 				if(ibbrave.char_player().HP()<=0){
-					player.set_anim(-1,-1,(int)CCharacterAnim.EState.DEAD);
+					player.set_anim(-1,-1,CHARACTERANIM.BEDOWN);
 					player.play(-1);
 					ui.pushback_mainmessage( IBTEXT.player_broken(enemychar.characterdata().name(), cmds[index].param2_int()));
 					ui.add_hp(-cmds[index].param2_int(),false);
 					cmds.RemoveAt( index);
 				}else{
-					player.set_anim(-1,-1,(int)CCharacterAnim.EState.DAMAGE);
+					player.set_anim(-1,-1,CHARACTERANIM.DAMAGE);
 					player.play(-1);
 					ui.pushback_mainmessage( IBTEXT.player_damage(enemychar.characterdata().name(), cmds[index].param2_int()));
 					ui.add_hp(-cmds[index].param2_int(),false);
@@ -465,7 +465,7 @@ public class CIBAnimationManager : MonoBehaviour , IUITalkText_Notify {
 				animstate=EAnimationState.PLAYER_BROKING;
 			}
 
-			attackingchar.set_state((int)CCharacterAnim.EState.IDLE);
+			attackingchar.set_state(CHARACTERANIM.WALK);
 			attackingchar=null;
 		}
 	}
@@ -491,7 +491,7 @@ public class CIBAnimationManager : MonoBehaviour , IUITalkText_Notify {
 		cmds.RemoveAt( command_index);
 		int index=character_attack();
 		if( index==-1){
-			player.set_state((int)CCharacterAnim.EState.IDLE);
+			player.set_state(CHARACTERANIM.WALK);
 			animstate=EAnimationState.NONE;
 			for( int i=0 ; i < cmds.Count ; i++){
 				if( cmds[i].command!=EAnimationCommand.MOVE_CHARACTER){
@@ -524,7 +524,7 @@ public class CIBAnimationManager : MonoBehaviour , IUITalkText_Notify {
 
 		int index=character_attack();
 		if( index==-1){
-			player.set_state((int)CCharacterAnim.EState.IDLE);
+			player.set_state(CHARACTERANIM.WALK);
 			animstate=EAnimationState.NONE;
 			for( int i=0 ; i < cmds.Count ; i++){
 				if( cmds[i].command!=EAnimationCommand.MOVE_CHARACTER){
@@ -544,7 +544,7 @@ public class CIBAnimationManager : MonoBehaviour , IUITalkText_Notify {
 	void OnMining(){
 		int state=player.sprite_index();
 		if( state==(int)CCharacterAnim.ESpriteIndex.IDLE1 && player.loop_count()!=0){
-			player.set_state((int)CCharacterAnim.EState.IDLE);
+			player.set_state(CHARACTERANIM.WALK);
 
 			int index=get_commandindex(EAnimationCommand.BROKEN_ITEM);
 			if( index!=-1){
@@ -556,7 +556,7 @@ public class CIBAnimationManager : MonoBehaviour , IUITalkText_Notify {
 
 			index=character_attack();
 			if( index==-1){
-				player.set_state((int)CCharacterAnim.EState.IDLE);
+				player.set_state(CHARACTERANIM.WALK);
 				animstate=EAnimationState.NONE;
 
 				for( int i=0 ; i < cmds.Count ; i++){
@@ -626,7 +626,7 @@ public class CIBAnimationManager : MonoBehaviour , IUITalkText_Notify {
 	void OnCuttingdown(){
 		int state=player.sprite_index();
 		if( state==(int)CCharacterAnim.ESpriteIndex.IDLE1 && player.loop_count()!=0){
-			player.set_state((int)CCharacterAnim.EState.IDLE);
+			player.set_state(CHARACTERANIM.WALK);
 
 			int index=get_commandindex(EAnimationCommand.BROKEN_ITEM);
 			if( index!=-1){
@@ -638,7 +638,7 @@ public class CIBAnimationManager : MonoBehaviour , IUITalkText_Notify {
 
 			index=character_attack();
 			if( index==-1){
-				player.set_state((int)CCharacterAnim.EState.IDLE);
+				player.set_state(CHARACTERANIM.WALK);
 				animstate=EAnimationState.NONE;
 
 				for( int i=0 ; i < cmds.Count ; i++){
@@ -692,7 +692,7 @@ public class CIBAnimationManager : MonoBehaviour , IUITalkText_Notify {
 
 		int index=character_attack();
 		if( index==-1){
-			player.set_state((int)CCharacterAnim.EState.IDLE);
+			player.set_state(CHARACTERANIM.WALK);
 			animstate=EAnimationState.NONE;
 			for( int i=0 ; i < cmds.Count ; i++){
 				if( cmds[i].command!=EAnimationCommand.MOVE_CHARACTER){
@@ -736,7 +736,7 @@ public class CIBAnimationManager : MonoBehaviour , IUITalkText_Notify {
 
 		int index=character_attack();
 		if( index==-1){
-			player.set_state((int)CCharacterAnim.EState.IDLE);
+			player.set_state(CHARACTERANIM.WALK);
 			animstate=EAnimationState.NONE;
 			for( int i=0 ; i < cmds.Count ; i++){
 				if( cmds[i].command!=EAnimationCommand.MOVE_CHARACTER){
@@ -772,10 +772,10 @@ public class CIBAnimationManager : MonoBehaviour , IUITalkText_Notify {
 	void OnBrakingObject(){
 		int state=player.sprite_index();
 		if( state==(int)CCharacterAnim.ESpriteIndex.IDLE1 && player.loop_count()!=0){
-			player.set_state((int)CCharacterAnim.EState.IDLE);
+			player.set_state(CHARACTERANIM.WALK);
 			int index=character_attack();
 			if( index==-1){
-				player.set_state((int)CCharacterAnim.EState.IDLE);
+				player.set_state(CHARACTERANIM.WALK);
 				animstate=EAnimationState.NONE;
 				for( int i=0 ; i < cmds.Count ; i++){
 					if( cmds[i].command!=EAnimationCommand.MOVE_CHARACTER){
@@ -897,7 +897,7 @@ public class CIBAnimationManager : MonoBehaviour , IUITalkText_Notify {
 			}
 		}else if( animstate==EAnimationState.DEVIL_DEFEAT){
 			if( is_continue==false){
-				damagingchar.set_anim(-1,-1,(int)CCharacterAnim.EState.DEAD);
+				damagingchar.set_anim(-1,-1,CHARACTERANIM.BEDOWN);
 				animstate=EAnimationState.PLAYER_ATTACK;
 			}
 		}
@@ -1150,7 +1150,7 @@ public class CIBAnimationManager : MonoBehaviour , IUITalkText_Notify {
 			index=get_commandindex( EAnimationCommand.SETPOS_PLAYER);
 			if( index!=-1){
 				player.set_visible(true);
-				player.set_anim(player_img_level(),0,(int)CCharacterAnim.EState.IDLE);
+				player.set_anim(player_img_level(),0,CHARACTERANIM.WALK);
 				player.play(0);
 				player.set_pos( cmds[index].param1_int(),cmds[index].param2_int());
 				ui.set_hp( char_player.HP(), true);

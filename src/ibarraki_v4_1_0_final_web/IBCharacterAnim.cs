@@ -125,6 +125,9 @@ public struct SCharacterAnim
 // キャラクタ画像アニメーション Lv3未対応
 public class CCharacterAnim
 {
+	// アニメーション中のキーフレーム (0: 先頭, 攻撃が当たる最後のフレーム, アイテムを掲げるフレーム)
+	public enum ESpriteIndex { IDLE1 = 0, ATTACK = CHARACTERANIM.COUNT_KEYFRAME_ATTACK - 1, ITEM = CHARACTERANIM.COUNT_KEYFRAME_USEITEM - 2 }
+
 	CGameObjectMove gom_player; // 移動
 	CSpriteAnimation sa_player; // アニメーション
 	SCharacterAnim panim;

@@ -130,7 +130,7 @@ public class CIBBrave {
     clientm._client(IBCLIENT.GENERAL)._set_rel(0, resume.points[1]);
     clientm._client(IBCLIENT.MERCHANT)._set_rel(0, resume.points[2]);
     clientm._client(IBCLIENT.BISHOP)._set_rel(0, resume.points[3]);
-    clientm._client(IBCLIENT.ACADEMICIAN)._set_rel(0, resume.points[3]);
+    clientm._client(IBCLIENT.ACADEMICIAN)._set_rel(0, resume.points[4]);
     asset.init(IBCONST.BASE_CASH + resume.cash);
   }
 
@@ -480,7 +480,7 @@ public class CIBBrave {
     foreach (CIBPartnerOrder po in o) {
       r = asset.set_items(po.itemid(), po.count());
       if (r == 0) {
-        po.set_state(IBPARTNERORDERSTATE.finished);
+        po.set_state(IBPARTNERORDERSTATE.delivered);
       } else if (r == -1) {
         po.set_state(IBPARTNERORDERSTATE.cant_deliver);
       }
@@ -494,7 +494,7 @@ public class CIBBrave {
     }
     int r = asset.set_items(po.itemid(), po.count());
     if (r == 0) {
-      po.set_state(IBPARTNERORDERSTATE.finished);
+      po.set_state(IBPARTNERORDERSTATE.delivered);
     } else if (r == -1) {
       po.set_state(IBPARTNERORDERSTATE.cant_deliver);
     }

@@ -130,15 +130,15 @@ public class CIBBraveGameManager : MonoBehaviour
     private int get_buttonsflag()
     {
         int buttonsflag = 0;
-        if (KeyInput.get_button("UP"))      buttonsflag |= (int)EInputKeyFlag.KEY_UP;
-        if (KeyInput.get_button("DOWN"))    buttonsflag |= (int)EInputKeyFlag.KEY_DOWN;
-        if (KeyInput.get_button("LEFT"))    buttonsflag |= (int)EInputKeyFlag.KEY_LEFT;
-        if (KeyInput.get_button("RIGHT"))   buttonsflag |= (int)EInputKeyFlag.KEY_RIGHT;
-        if (KeyInput.get_button("OK"))      buttonsflag |= (int)EInputKeyFlag.KEY_OK;
-        if (KeyInput.get_button("CANCEL"))  buttonsflag |= (int)EInputKeyFlag.KEY_CANCEL;
-        if (KeyInput.get_button("NOMOVE"))  buttonsflag |= (int)EInputKeyFlag.KEY_NOMOVE;
-        if (KeyInput.get_button("MISC"))  buttonsflag |= (int)EInputKeyFlag.KEY_EXTRA;
-        if (KeyInput.get_button("OBLIQUE"))  buttonsflag |= (int)EInputKeyFlag.KEY_OBLIQUE;
+        if (KeyInput.get_button("UP"))      buttonsflag |= (int)EInputKeyFlag.UP;
+        if (KeyInput.get_button("DOWN"))    buttonsflag |= (int)EInputKeyFlag.DOWN;
+        if (KeyInput.get_button("LEFT"))    buttonsflag |= (int)EInputKeyFlag.LEFT;
+        if (KeyInput.get_button("RIGHT"))   buttonsflag |= (int)EInputKeyFlag.RIGHT;
+        if (KeyInput.get_button("OK"))      buttonsflag |= (int)EInputKeyFlag.OK;
+        if (KeyInput.get_button("CANCEL"))  buttonsflag |= (int)EInputKeyFlag.CANCEL;
+        if (KeyInput.get_button("NOMOVE"))  buttonsflag |= (int)EInputKeyFlag.NOMOVE;
+        if (KeyInput.get_button("MISC"))  buttonsflag |= (int)EInputKeyFlag.MISC;
+        if (KeyInput.get_button("OBLIQUE"))  buttonsflag |= (int)EInputKeyFlag.OBLIQUE;
 
         return buttonsflag;
     }

@@ -23,10 +23,10 @@ class CIBBraveGameManagerStrategy
     protected int get_buttonsflag()
     {
         int buttonsflag = 0;
-        if (KeyInput.get_button("OK") == true)      buttonsflag |= (int)EInputKeyFlag.KEY_OK;
-        if (KeyInput.get_button("CANCEL") == true)  buttonsflag |= (int)EInputKeyFlag.KEY_CANCEL;
-        if (KeyInput.get_button("NOMOVE") == true)  buttonsflag |= (int)EInputKeyFlag.KEY_NOMOVE;
-        if (KeyInput.get_button("MISC") == true)  buttonsflag |= (int)EInputKeyFlag.KEY_EXTRA;
+        if (KeyInput.get_button("OK") == true)      buttonsflag |= (int)EInputKeyFlag.OK;
+        if (KeyInput.get_button("CANCEL") == true)  buttonsflag |= (int)EInputKeyFlag.CANCEL;
+        if (KeyInput.get_button("NOMOVE") == true)  buttonsflag |= (int)EInputKeyFlag.NOMOVE;
+        if (KeyInput.get_button("MISC") == true)  buttonsflag |= (int)EInputKeyFlag.MISC;
 
         return buttonsflag;
     }

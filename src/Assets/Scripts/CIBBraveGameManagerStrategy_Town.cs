@@ -215,12 +215,12 @@ class CIBBraveGameManagerStrategy_Town : CIBBraveGameManagerStrategy, IUIUpDownB
 
   public override void OnKeyDown(int buttonsflag_first, int buttonsflag_pressing)
   {
-    if ( this.cmd.visible_state() != EVisibleState.Idle ) return; // ビジー状態の時は操作避ける
+    if ( this.cmd.visible_state() != EVisibleState.Visible ) return; // ビジー状態の時は操作避ける
 
     var buttons = new CInputKeyFlag(buttonsflag_first);
 
     // 日付跨ぎのダイアログ表示中の操作
-    if (this.newdaydlg.visible_state() == EVisibleState.Idle)
+    if (this.newdaydlg.visible_state() == EVisibleState.Visible)
     {
       if (buttons.is_up())
       {

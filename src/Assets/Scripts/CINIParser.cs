@@ -11,7 +11,7 @@ public class CINIParser {
     }
 
     private Encoding get_encoding( EINIParser_TextEncode encode ) {
-        if( encode == EINIParser_TextEncode.ansi ) return Encoding.GetEncoding( "shift_jis" );
+        if( encode == EINIParser_TextEncode.sjis ) return Encoding.GetEncoding( "shift_jis" );
         if( encode == EINIParser_TextEncode.euc )  return Encoding.GetEncoding( "euc-jp" );
         return Encoding.UTF8;
     }

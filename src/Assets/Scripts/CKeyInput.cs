@@ -46,10 +46,10 @@ public static class KeyInput {
         float   vx  = Input.GetAxisRaw( "Horizontal" );
         float   vy  = Input.GetAxisRaw( "Vertical" );
 
-        dir     |= vx < 0f ? EKeyInput_PadDir.Left : 0;
-        dir     |= 0f < vx ? EKeyInput_PadDir.Right : 0;
-        dir     |= vy < 0f ? EKeyInput_PadDir.Down : 0;
-        dir     |= 0f < vy ? EKeyInput_PadDir.Up : 0;
+        dir     |= vx < 0f ? EKeyInput_PadDir.JoystickLeft : 0;
+        dir     |= 0f < vx ? EKeyInput_PadDir.JoystickRight : 0;
+        dir     |= vy < 0f ? EKeyInput_PadDir.JoystickDown : 0;
+        dir     |= 0f < vy ? EKeyInput_PadDir.JoystickUp : 0;
 
         return dir;
     }

@@ -1,5 +1,4 @@
 using UnityEngine;
-using SpriteDefinitions;
 
 class CIBBraveGameManagerStrategy_Menu_Item : CIBBraveGameManagerStrategy {
 	// メニュー画面に居る状態

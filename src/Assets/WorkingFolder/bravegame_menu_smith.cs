@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using SpriteDefinitions;
 
 class CIBBraveGameManagerStrategy_Smith : CIBBraveGameManagerStrategy, IUIUpDownBox_Notify, IUITalkText_Notify {
     // GameObject

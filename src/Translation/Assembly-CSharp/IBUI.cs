@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using System;
 using System.Collections.Generic;
+using csvdictionary;
 
 #region UI
 public class CIBUserInterface : MonoBehaviour
@@ -761,7 +762,7 @@ public class CIBUserInterface_Title : MonoBehaviour, IUIUpDownBox_Notify
 	{
 		EKeyInput_PadDir		paddir = keyconfig.get_paddir(configkey);
 		
-		if (paddir != EKeyInput_PadDir.none)
+		if (paddir != EKeyInput_PadDir.None)
 		{
 			KeyInput.set_config(configkey, paddir);
 			ini.set_value(configkey, paddir.ToString());

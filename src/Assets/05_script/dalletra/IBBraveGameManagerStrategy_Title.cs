@@ -18,7 +18,7 @@ class CIBBraveGameManagerStrategy_Title : CIBBraveGameManagerStrategy {
 	void set_config(string configkey)
 	{
 		EKeyInput_PadDir dir = KeyInput.get_paddir(ini.value(configkey));
-		if(dir != EKeyInput_PadDir.NIL)
+		if(dir != EKeyInput_PadDir.None)
 			KeyInput.set_config(configkey,dir);
 		else
 			KeyInput.set_config(configkey,KeyInput.get_keycode(ini.value(configkey),KeyCode.Escape));

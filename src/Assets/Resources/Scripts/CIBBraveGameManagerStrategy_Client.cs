@@ -723,7 +723,7 @@ class CIBBraveGameManagerStrategy_Client : CIBBraveGameManagerStrategy, IUIUpDow
 
     public void CUIUpDownBox_OnHide(bool no_anim, object from) {
         if (goback) {
-            set_strategy((int)IBBRAVEGAMEMANAGER_STRATEGY_ID.CITY, TownCommandID.ORDER, null);
+            set_strategy(IBGMState.TOWN, TownCommandID.ORDER, null);
         }
     }
 

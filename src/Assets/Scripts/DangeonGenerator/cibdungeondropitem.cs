@@ -19,11 +19,11 @@ public class CIBDungeonDropItem {
 	}
 
 	public EIBObjectID object_id() {
-		return is_object() ? (EIBObjectID)objid             : EIBObjectID.NONE;
+		return is_object() ? (EIBObjectID)objid             : EIBObjectID.None;
 	}
 
 	public EItemID item_id() {
-		return is_object() ? EItemID.NONE        : (EItemID)objid;
+		return is_object() ? EItemID.None        : (EItemID)objid;
 	}
 
 	public CMemento get_memento() {

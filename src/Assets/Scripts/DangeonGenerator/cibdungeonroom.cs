@@ -31,7 +31,7 @@ public class CIBDungeonRoom {
 	private Int32 memento_size() {
 		return 32 + pathids.Count * 4 + 4 + mnrs.Count * 4 + 4;
 	}
-	public void init( int room_x, int room_y, int room_width, int room_height, bool room_is_node, bool room_is_rect ) {
+	public void init( int room_x, int room_y, int room_width, int room_height, bool room_is_node, bool room_is_rect = true ) {
 		x = room_x;
 		y = room_y;
 		width = room_width;
@@ -92,11 +92,11 @@ public class CIBDungeonRoom {
 			if( this.appendable_mineral( i ) )	++num;
 		}																return num;
 	}
-	public Int32 left( int y_inroom ) {
+	public Int32 left( int y_inroom = 0 ) {
 		if( is_rect )	return	x;
 						return	x + y_inroom;
 	}
-	public Int32 right( int y_inroom ) {
+	public Int32 right( int y_inroom = 0 ) {
 		if( is_rect )	return	x + width - 1;
 						return	x + width - y_inroom - 1;
 	}

@@ -167,15 +167,15 @@ public class CIBDangeonGenerator_Tower : IIBDangeonGenerator
             {
                 return false;
             }
-            if ( mapblocktype(ds, room.left() +1, room.top()) != EBlockType.Plane)
+            if ( mapblocktype(ds, room.left() +1, room.top()) != EBlockType.Floor)
             {
                 return false;
             }
-            if ( mapblocktype(ds, room.left() +1, room.top()+1) != EBlockType.Plane)
+            if ( mapblocktype(ds, room.left() +1, room.top()+1) != EBlockType.Floor)
             {
                 return false;
             }
-            if ( mapblocktype(ds, room.left(), room.top()+1) != EBlockType.Plane)
+            if ( mapblocktype(ds, room.left(), room.top()+1) != EBlockType.Floor)
             {
                 return false;
             }
@@ -202,15 +202,15 @@ public class CIBDangeonGenerator_Tower : IIBDangeonGenerator
             {
                 return false;
             }
-            if ( mapblocktype(ds, room.right() -1, room.top()) != EBlockType.Plane)
+            if ( mapblocktype(ds, room.right() -1, room.top()) != EBlockType.Floor)
             {
                 return false;
             }
-            if ( mapblocktype(ds, room.right() - 1, room.top() + 1) != EBlockType.Plane)
+            if ( mapblocktype(ds, room.right() - 1, room.top() + 1) != EBlockType.Floor)
             {
                 return false;
             }
-            if ( mapblocktype(ds, room.right() , room.top() + 1) != EBlockType.Plane)
+            if ( mapblocktype(ds, room.right() , room.top() + 1) != EBlockType.Floor)
             {
                 return false;
             }
@@ -237,15 +237,15 @@ public class CIBDangeonGenerator_Tower : IIBDangeonGenerator
             {
                 return false;
             }
-            if ( mapblocktype(ds, room.left(), room.bottom() - 1) != EBlockType.Plane)
+            if ( mapblocktype(ds, room.left(), room.bottom() - 1) != EBlockType.Floor)
             {
                 return false;
             }
-            if ( mapblocktype(ds, room.left() + 1, room.bottom() - 1) != EBlockType.Plane)
+            if ( mapblocktype(ds, room.left() + 1, room.bottom() - 1) != EBlockType.Floor)
             {
                 return false;
             }
-            if ( mapblocktype(ds, room.left() + 1, room.bottom()) != EBlockType.Plane)
+            if ( mapblocktype(ds, room.left() + 1, room.bottom()) != EBlockType.Floor)
             {
                 return false;
             }
@@ -272,15 +272,15 @@ public class CIBDangeonGenerator_Tower : IIBDangeonGenerator
             {
                 return false;
             }
-            if ( mapblocktype(ds, room.right() - 1, room.bottom() - 1) != EBlockType.Plane)
+            if ( mapblocktype(ds, room.right() - 1, room.bottom() - 1) != EBlockType.Floor)
             {
                 return false;
             }
-            if ( mapblocktype(ds, room.right() , room.bottom() - 1) != EBlockType.Plane)
+            if ( mapblocktype(ds, room.right() , room.bottom() - 1) != EBlockType.Floor)
             {
                 return false;
             }
-            if (mapblocktype(ds, room.right() - 1 , room.bottom()) != EBlockType.Plane)
+            if (mapblocktype(ds, room.right() - 1 , room.bottom()) != EBlockType.Floor)
             {
                 return false;
             }

@@ -58,6 +58,12 @@ public enum IBCLIENT
 	NUM
 }
 
+// 王様との会話の段階 (CIBTalked: 信頼レベル 0-3)
+public enum IBMASTER_TYPE
+{
+	NUM = 4
+}
+
 public static class IBCONFIGKEY
 {
 	public const string ok			= "OK";
@@ -101,13 +107,6 @@ public enum IBPARTNER
 	rookie	= 2,        // 見習い兵士
 	swiftrunner = 3,    // 婦人(走り屋)
 	ex_sergeant = 4     // 元軍曹
-}
-
-public enum IBPARTNERORDERSTATE
-{
-	ordered			= 0,
-	cant_deliver	= 1,
-	finished		= 2
 }
 
 public interface IIBDangeonGenerator

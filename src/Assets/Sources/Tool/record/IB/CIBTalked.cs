@@ -8,7 +8,7 @@ class CIBTalked
     {
         cflags.Clear();
         mflags.Clear();
-        for (int a = 0; a < (int)IBCLIENT.COUNT; a++)
+        for (int a = 0; a < (int)IBCLIENT.NUM; a++)
         {
             for (int b = 0; b < 3; b++)
             {

@@ -108,10 +108,10 @@ public class CDungeonLayer {
 
 		//内ゲートが分岐で有る場合はお立ち寄りポイントを付加
 		if(ix != -1)	{
-			if( is_passable(ix - 1, iy, (int)CMapBlockData.EPassableFlg.ALL) ||
-				is_passable(ix + 1, iy, (int)CMapBlockData.EPassableFlg.ALL) ||
-				is_passable(ix, iy - 1, (int)CMapBlockData.EPassableFlg.ALL) ||
-				is_passable(ix, iy + 1, (int)CMapBlockData.EPassableFlg.ALL)	) {
+			if( is_passable(ix - 1, iy, DGNL.PSBL_ANY) ||
+				is_passable(ix + 1, iy, DGNL.PSBL_ANY) ||
+				is_passable(ix, iy - 1, DGNL.PSBL_ANY) ||
+				is_passable(ix, iy + 1, DGNL.PSBL_ANY)	) {
 
 				if(!out_of_range(ix - 1, iy	 ))	flg[get_index(ix - 1, iy	  )] |= FLG_STOPPNT;
 				if(!out_of_range(ix + 1, iy	 ))	flg[get_index(ix + 1, iy	  )] |= FLG_STOPPNT;
@@ -132,10 +132,10 @@ public class CDungeonLayer {
 		}
 
 		//外ゲートが分岐で有る場合はお立ち寄りポイントを付加
-		if(is_passable(ox - 1, oy, (int)CMapBlockData.EPassableFlg.ALL) ||
-		   is_passable(ox + 1, oy, (int)CMapBlockData.EPassableFlg.ALL) ||
-		   is_passable(ox, oy - 1, (int)CMapBlockData.EPassableFlg.ALL) ||
-		   is_passable(ox, oy + 1, (int)CMapBlockData.EPassableFlg.ALL)	) {
+		if(is_passable(ox - 1, oy, DGNL.PSBL_ANY) ||
+		   is_passable(ox + 1, oy, DGNL.PSBL_ANY) ||
+		   is_passable(ox, oy - 1, DGNL.PSBL_ANY) ||
+		   is_passable(ox, oy + 1, DGNL.PSBL_ANY)	) {
 
 			if(!out_of_range(ox - 1, oy	 ))	flg[get_index(ox - 1, oy	  )] |= FLG_STOPPNT;
 			if(!out_of_range(ox + 1, oy	 ))	flg[get_index(ox + 1, oy	  )] |= FLG_STOPPNT;
@@ -302,7 +302,7 @@ public class CDungeonLayer {
 
 				if(-dist < yy && yy < dist && -dist < xx && xx < dist)	continue;	//外周のみ探す
 
-				if(!is_passable(xadded, yadded, (int)CMapBlockData.EPassableFlg.BLOCK))	continue;
+				if(!is_passable(xadded, yadded, DGNL.PSBL_LAND))	continue;
 				if(odm.objectdata((EIBObjectID)object_id(xadded, yadded)	) != null)	continue;
 				if(idm.item(					drop_itemid(xadded, yadded)	) != null)	continue;
 
@@ -495,7 +495,7 @@ public class CDungeonLayer {
 		if(room.has_outer)set_visited(room.x_outergate(), room.y_outergate(), visited);
 	}
 
-	public void set_visited_ex(int x, int y, bool visited) {
+	public void set_visited_ex(int x, int y, bool visited = true) {
 		if(out_of_range(x, y))	return;
 
 		//通路の場合
@@ -636,7 +636,7 @@ public class CDungeonLayer {
 
 	//オブジェクトが置いても良いなら true
 	public bool is_placableobject(int x, int y) {
-		if(!is_passable(x, y, (int)CMapBlockData.EPassableFlg.ALL))	return false;
+		if(!is_passable(x, y, DGNL.PSBL_ANY))	return false;
 
 		//通れるマス目(そもそも部屋外とかは null)
 		var objdata = odm.objectdata(this.object_id(x, y));
@@ -647,40 +647,40 @@ public class CDungeonLayer {
 	}
 
 	//移動可能か
-	public bool is_passable(int x, int y, int psbl_flags = (int)CMapBlockData.EPassableFlg.ALL) {
+	public bool is_passable(int x, int y, int psbl_flags = DGNL.PSBL_ANY) {
 		if(out_of_range(x, y))	return false;
 
-		if(	((psbl_flags & (int)CMapBlockData.EPassableFlg.BLOCK) != 0x00) && 
+		if(	((psbl_flags & DGNL.PSBL_LAND) != 0x00) && 
 			!mdm.mapdata(mapblockid(x, y)).is_passable()		)	return false;	//通過不可は置けない
 
-		if(((psbl_flags & (int)CMapBlockData.EPassableFlg.OBJECT) != 0x00)) {
+		if(((psbl_flags & DGNL.PSBL_OBJ) != 0x00)) {
 			var objdata = odm.objectdata(this.object_id(x, y));
 			if(objdata != null && !objdata.is_passable())				return false;	//通過不可は置けない
 		}
 	
 		//キャラクターがいるか(今は移動しているかのチェックとして扱っている。位置情報を見ているので、移動したらすぐ位置情報は変わ, る予定)
-		if(	((psbl_flags & (int)CMapBlockData.EPassableFlg.CHARACTER) != 0x00) && 
+		if(	((psbl_flags & DGNL.PSBL_CHAR) != 0x00) && 
 			(is_exist_character(x, y))	)	return false;
 
 		return true;
 	}
 
 	//移動可能かを、対象のサイズも考慮して返す
-	public bool is_passable_by(int x, int y, int psbl_flags = (int)CMapBlockData.EPassableFlg.ALL) {
+	public bool is_passable_by(int x, int y, int psbl_flags = DGNL.PSBL_ANY) {
 
 		//チェック対象が通過可能でなければfalse
-		bool passable = is_passable(x, y, psbl_flags & ~((int)CMapBlockData.EPassableFlg.BLOCK | (int)CMapBlockData.EPassableFlg.OBJECT));
+		bool passable = is_passable(x, y, psbl_flags & ~(DGNL.PSBL_LAND | DGNL.PSBL_OBJ));
 		if(!passable)	return false;
 
 		// objectチェック
-		if(((psbl_flags & (int)CMapBlockData.EPassableFlg.OBJECT) != 0x00)) {
+		if(((psbl_flags & DGNL.PSBL_OBJ) != 0x00)) {
 			CIBObjectData objdata = odm.objectdata(this.object_id(x, y));
 			if(objdata != null)	{
 				if(!objdata.is_passable_by())	return false;
 			}
 		}
 		
-		if(((psbl_flags & (int)CMapBlockData.EPassableFlg.BLOCK) != 0x00))	{
+		if(((psbl_flags & DGNL.PSBL_LAND) != 0x00))	{
 			CMapBlockData		mapblock = this.mapblock(x, y);
 			if(mapblock != null) {
 				if(!mapblock.is_passable_by())	return false;
@@ -852,7 +852,7 @@ public class CDungeonLayer {
 	}
 
 	//移動可能な方向
-	public EDirFlag get_movabledir(int x, int y, int psbl_flags = (int)CMapBlockData.EPassableFlg.ALL) {
+	public EDirFlag get_movabledir(int x, int y, int psbl_flags = DGNL.PSBL_ANY) {
 		EDirFlag flag = EDirFlag.NONE;
 
 		//斜め以外のパターン
@@ -869,17 +869,17 @@ public class CDungeonLayer {
 			accept_obliquemove = true;
 
 			//ブロックで移動可能
-			if((psbl_flags & (int)CMapBlockData.EPassableFlg.BLOCK) != 0x00)	{
-				if( is_passable_by(x-1, y+0, (int)CMapBlockData.EPassableFlg.BLOCK) &&
-					is_passable_by(x+0, y-1, (int)CMapBlockData.EPassableFlg.BLOCK)	) {
+			if((psbl_flags & DGNL.PSBL_LAND) != 0x00)	{
+				if( is_passable_by(x-1, y+0, DGNL.PSBL_LAND) &&
+					is_passable_by(x+0, y-1, DGNL.PSBL_LAND)	) {
 				} else {
 					accept_obliquemove = false;	//一個でもだめならダメ
 				}
 			}
 			//オブジェクトで移動可能
-			if((psbl_flags & (int)CMapBlockData.EPassableFlg.OBJECT) != 0x00)	{
-				if( is_passable_by(x-1, y+0, (int)CMapBlockData.EPassableFlg.OBJECT) &&
-					is_passable_by(x+0, y-1, (int)CMapBlockData.EPassableFlg.OBJECT)	) {
+			if((psbl_flags & DGNL.PSBL_OBJ) != 0x00)	{
+				if( is_passable_by(x-1, y+0, DGNL.PSBL_OBJ) &&
+					is_passable_by(x+0, y-1, DGNL.PSBL_OBJ)	) {
 				} else {
 					accept_obliquemove = false;	//一個でもだめならダメ
 				}
@@ -892,17 +892,17 @@ public class CDungeonLayer {
 			accept_obliquemove = true;
 
 			//ブロックで移動可能
-			if((psbl_flags & (int)CMapBlockData.EPassableFlg.BLOCK) != 0x00)	{
-				if( is_passable_by(x-1, y+0, (int)CMapBlockData.EPassableFlg.BLOCK) &&
-					is_passable_by(x+0, y+1, (int)CMapBlockData.EPassableFlg.BLOCK)	) {
+			if((psbl_flags & DGNL.PSBL_LAND) != 0x00)	{
+				if( is_passable_by(x-1, y+0, DGNL.PSBL_LAND) &&
+					is_passable_by(x+0, y+1, DGNL.PSBL_LAND)	) {
 				} else {
 					accept_obliquemove = false;	//一個でもだめならダメ
 				}
 			}
 			//オブジェクトで移動可能
-			if((psbl_flags & (int)CMapBlockData.EPassableFlg.OBJECT) != 0x00)	{
-				if( is_passable_by(x-1, y+0, (int)CMapBlockData.EPassableFlg.OBJECT) &&
-					is_passable_by(x+0, y+1, (int)CMapBlockData.EPassableFlg.OBJECT)	) {
+			if((psbl_flags & DGNL.PSBL_OBJ) != 0x00)	{
+				if( is_passable_by(x-1, y+0, DGNL.PSBL_OBJ) &&
+					is_passable_by(x+0, y+1, DGNL.PSBL_OBJ)	) {
 				} else {
 					accept_obliquemove = false;	//一個でもだめならダメ
 				}
@@ -915,17 +915,17 @@ public class CDungeonLayer {
 			accept_obliquemove = true;
 
 			//ブロックで移動可能
-			if((psbl_flags & (int)CMapBlockData.EPassableFlg.BLOCK) != 0x00)	{
-				if( is_passable_by(x+1, y+0, (int)CMapBlockData.EPassableFlg.BLOCK) &&
-					is_passable_by(x+0, y+1, (int)CMapBlockData.EPassableFlg.BLOCK)	) {
+			if((psbl_flags & DGNL.PSBL_LAND) != 0x00)	{
+				if( is_passable_by(x+1, y+0, DGNL.PSBL_LAND) &&
+					is_passable_by(x+0, y+1, DGNL.PSBL_LAND)	) {
 				} else {
 					accept_obliquemove = false;	//一個でもだめならダメ
 				}
 			}
 			//オブジェクトで移動可能
-			if((psbl_flags & (int)CMapBlockData.EPassableFlg.OBJECT) != 0x00)	{
-				if( is_passable_by(x+1, y+0, (int)CMapBlockData.EPassableFlg.OBJECT) &&
-					is_passable_by(x+0, y+1, (int)CMapBlockData.EPassableFlg.OBJECT)	) {
+			if((psbl_flags & DGNL.PSBL_OBJ) != 0x00)	{
+				if( is_passable_by(x+1, y+0, DGNL.PSBL_OBJ) &&
+					is_passable_by(x+0, y+1, DGNL.PSBL_OBJ)	) {
 				} else {
 					accept_obliquemove = false;	//一個でもだめならダメ
 				}
@@ -938,17 +938,17 @@ public class CDungeonLayer {
 			accept_obliquemove = true;
 
 			//ブロックで移動可能
-			if((psbl_flags & (int)CMapBlockData.EPassableFlg.BLOCK) != 0x00)	{
-				if( is_passable_by(x+1, y+0, (int)CMapBlockData.EPassableFlg.BLOCK) &&
-					is_passable_by(x+0, y-1, (int)CMapBlockData.EPassableFlg.BLOCK)	) {
+			if((psbl_flags & DGNL.PSBL_LAND) != 0x00)	{
+				if( is_passable_by(x+1, y+0, DGNL.PSBL_LAND) &&
+					is_passable_by(x+0, y-1, DGNL.PSBL_LAND)	) {
 				} else {
 					accept_obliquemove = false;	//一個でもだめならダメ
 				}
 			}
 			//オブジェクトで移動可能
-			if((psbl_flags & (int)CMapBlockData.EPassableFlg.OBJECT) != 0x00)	{
-				if( is_passable_by(x+1, y+0, (int)CMapBlockData.EPassableFlg.OBJECT) &&
-					is_passable_by(x+0, y-1, (int)CMapBlockData.EPassableFlg.OBJECT)	) {
+			if((psbl_flags & DGNL.PSBL_OBJ) != 0x00)	{
+				if( is_passable_by(x+1, y+0, DGNL.PSBL_OBJ) &&
+					is_passable_by(x+0, y-1, DGNL.PSBL_OBJ)	) {
 				} else {
 					accept_obliquemove = false;	//一個でもだめならダメ
 				}
@@ -961,7 +961,7 @@ public class CDungeonLayer {
 	}
 
 	//x, y からその方向に移動可能か
-	public bool is_movable(int x, int y, EDirFlag dirflag, int psbl_flags = (int)CMapBlockData.EPassableFlg.ALL) {
+	public bool is_movable(int x, int y, EDirFlag dirflag, int psbl_flags = DGNL.PSBL_ANY) {
 		return IB.is_movable(get_movabledir(x, y, psbl_flags), dirflag);
 	}
 
