@@ -138,6 +138,7 @@ public class CIBBrave {
     dgnm.create_dungeon_free(IBDungeon.MINE);
     dgnm.create_dungeon_free(IBDungeon.FOREST);
     dgnm.create_dungeon_free(IBDungeon.CLOCKTOWER);
+    dgnm.create_dungeon_free(IBDungeon.ALPINE);
   }
 
   public void enter_dungeon(int dungeon_index){

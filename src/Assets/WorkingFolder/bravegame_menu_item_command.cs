@@ -80,6 +80,7 @@ class CIBBraveGameManagerStrategy_Menu_Item_Command : CIBBraveGameManagerStrateg
 						ibbrave.equip_item(selected);
 						se.play(IBSE.EQUIP);
 					} else {
+						ibbrave.use_item(selected);
 						se.play(IBSE.MENU);
 					}
 				}

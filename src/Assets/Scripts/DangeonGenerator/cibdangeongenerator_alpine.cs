@@ -242,7 +242,7 @@ public class CIBDangeonGenerator_Alpine : IIBDangeonGenerator {
 
 		structure.pushback_decoration( width / 2, -2, EBlockID.WallDevilEntrance );
 
-		structure.refresh_map( w, h );
+		structure.refresh_map( width, height );
 
 		return structure;
 	}

@@ -1,0 +1,108 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+// The dungeon's display (issue 7): the hero's object moved by CGameObjectMove, its frames by CSpriteAnimation,
+// the map drawn by CMiniMap, all through CIBAnimationManager as the dungeon drives it.
+public class DisplayTests
+{
+	// The strategies' own hand-over of the CIBBrave messages to the animation manager (process_message).
+	class CDriver : CIBBraveGameManagerStrategy
+	{
+		public void forward() { process_message(); }
+	}
+
+	// One frame of the dungeon: the animation manager's update, then the clock.
+	static void frame(CIBHost h)
+	{
+		h.sm.animmng.OnUpdate();
+		Time.advance(CIBHost.FRAME);
+	}
+
+	// What the town does to enter the mine, then the entry played to its end.
+	static CIBHost enter_mine(out CDriver drv)
+	{
+		CIBHost h = Game.start();
+		h.begin_new_game();
+		drv = new CDriver();
+		drv.init(1, h.sm);
+		h.sm.animmng.enter_dungeon();
+		h.ibbrave.enter_dungeon(IBDungeon.MINE);
+		drv.forward();
+		h.sm.animmng.pushback_command(EAnimationCommand.ENTER_DUNGEON);
+		for (int i = 0; i < 600 && h.sm.animmng.is_playing(); i++) frame(h);
+		Assert.False(h.sm.animmng.is_playing());
+		return h;
+	}
+
+	// One step in the first direction open from the hero's cell.
+	static void step(CIBHost h, CDriver drv)
+	{
+		int open = (int)h.ibbrave.get_movabledir();
+		int dir = open & -open;
+		Assert.Equal(0, h.ibbrave.move((EDirFlag)dir));
+		drv.forward();
+	}
+
+	[Fact]
+	public void a_player_move_takes_the_hero_to_the_cell_and_the_manager_is_free_on_arrival()
+	{
+		CDriver drv;
+		CIBHost h = enter_mine(out drv);
+		Transform hero = GameObject.Find("Player").transform;
+		CIBPlayerCharacter p = h.ibbrave.char_player();
+		Assert.True(hero.position.x == p.x() && hero.position.y == -p.y(), hero.position.x + "," + hero.position.y + " " + p.x() + "," + p.y() + " " + hero.parent.name);
+
+		step(h, drv);
+		int frames = 0;
+		bool there = false;
+		while (!there && frames < 120)
+		{
+			frame(h);
+			frames++;
+			there = hero.position.x == p.x() && hero.position.y == -p.y();
+			Assert.Equal(there, !h.sm.animmng.is_playing());
+		}
+		Assert.True(there);
+		Assert.InRange(frames * CIBHost.FRAME, 0.5f, 0.55f);
+	}
+
+	[Fact]
+	public void the_minimap_shows_a_visited_cell_and_not_an_unvisited_one()
+	{
+		CDriver drv;
+		CIBHost h = enter_mine(out drv);
+		CIBPlayerCharacter p = h.ibbrave.char_player();
+		string from = "cell(" + p.x() + "," + p.y() + ")";
+		step(h, drv);
+		CDungeonLayer layer = h.ibbrave.current_layer();
+		h.sm.minimap.refresh(layer, p.x(), p.y());
+
+		Transform map = h.sm.go_minimap.transform;
+		Assert.True(map.FindChild(from).gameObject.activeSelf);
+		int x = layer.x_inner_gateway();
+		int y = layer.y_inner_gateway();
+		Assert.False(layer.is_visited(x, y, true));
+		Assert.False(map.FindChild("cell(" + x + "," + y + ")").gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void a_one_shot_animation_ends_back_on_its_first_frame_with_a_loop_counted()
+	{
+		CSpriteAnimation sa = new GameObject("anim").GetComponent<CSpriteAnimation>();
+		sa.init(CHARACTERANIM.KEYFRAME_INTERVAL);
+		Sprite first = new Sprite();
+		List<Sprite> frames = new List<Sprite> { first, new Sprite(), new Sprite() };
+		sa.pushback_sprite(CHARACTERANIM.ATTACK, frames, CHARACTERANIM.KEYFRAME_INTERVAL_ATTACK);
+		frames.Clear(); // the caller fills the same list for the next animation
+		sa.play(CHARACTERANIM.ATTACK, 0);
+
+		for (int i = 1; i < 3 * CHARACTERANIM.KEYFRAME_INTERVAL_ATTACK; i++) sa.OnUpdate();
+		Assert.Equal(2, sa.sprite_index());
+		Assert.Equal(0, sa.loop_count());
+		sa.OnUpdate();
+		Assert.Equal(0, sa.sprite_index());
+		Assert.Equal(1, sa.loop_count());
+		Assert.Same(first, sa.GetComponent<SpriteRenderer>().sprite);
+	}
+}

@@ -1,0 +1,175 @@
+using Xunit;
+using csvdictionary;
+
+// Jobs 5, 9 and 12: the audience with the king (after the intro, from the town) and Para's house.
+public class KingParaTests
+{
+	const string KING_TALK = "Canvas/Castle/TalkTextFrame/Text: ";
+
+	static string first_line(string key)
+	{
+		return CCSVDictionary.value(key).Split('\n')[0].TrimEnd('\r');
+	}
+
+	static bool in_town(CIBHost h)
+	{
+		string s = h.screen();
+		return s.Contains("Canvas/Town/") && !s.Contains("Canvas/Castle/") && !s.Contains("Canvas/Para/");
+	}
+
+	/// The king's speech, page by page, until he dismisses the hero.
+	static void hear_the_king(CIBHost h)
+	{
+		for (int i = 0; i < 10 && h.screen().Contains("Canvas/Castle/"); i++) h.press("Z");
+	}
+
+	/// A new game as the title starts it, through the intro and the king's first audience into the town.
+	static CIBHost new_game_in_town()
+	{
+		CIBHost h = Game.start();
+		h.begin_new_game();
+		h.press("Z");
+		Assert.Contains(KING_TALK + first_line("king_audience_first"), h.screen());
+		hear_the_king(h);
+		Assert.True(in_town(h), h.screen());
+		return h;
+	}
+
+	/// Town: the "misc" list (5th entry), then Para's house (3rd entry).
+	static void enter_para(CIBHost h)
+	{
+		for (int i = 0; i < 4; i++) h.press("DownArrow");
+		h.press("Z");
+		h.press("DownArrow");
+		h.press("DownArrow");
+		h.press("Z");
+		Assert.Contains("Canvas/Para/", h.screen());
+	}
+
+	/// The item on row `row` of Para's buy list (orderable ones only for the order list).
+	static CIBItemData para_item(int row, bool order)
+	{
+		for (int i = 0; i <= IBData.item.max_itemid(); i++)
+		{
+			CIBItemData idt = IBData.item.item(i);
+			if (idt == null || idt.is_type_weapon() || idt.is_type_shield() || idt.is_type_misc()) continue;
+			if (order && !idt.is_productable()) continue;
+			if (--row == 0) return idt;
+		}
+		return null;
+	}
+
+	static bool possessed(CIBBrave b, int itemid)
+	{
+		for (int i = 0; i < b.num_item(); i++)
+		{
+			if (b.itemid_posses(i) == itemid) return true;
+		}
+		return false;
+	}
+
+	static void take_day_off(CIBHost h)
+	{
+		h.press("Z");
+		while (h.screen().Contains("Canvas/Town/MessageDialogFrame/")) h.press("Z");
+	}
+
+	[Fact]
+	public void a_new_game_runs_through_the_intro_and_the_kings_audience_into_the_town()
+	{
+		CIBHost h = new_game_in_town();
+		Assert.Equal(1, h.ibbrave.date_week());
+		Assert.Equal(1, h.ibbrave.date_day());
+	}
+
+	[Fact]
+	public void the_audience_from_the_town_speaks_before_and_after_the_game_is_cleared_and_returns_to_the_town()
+	{
+		CIBHost h = new_game_in_town();
+		h.press("DownArrow");
+		h.press("Z");
+		Assert.Contains(KING_TALK + first_line("king_audience"), h.screen());
+		hear_the_king(h);
+		Assert.True(in_town(h), h.screen());
+
+		h.ibbrave.clientmanager()._client(IBCLIENT.GENERAL).reliability().set(3, 0);
+		h.press("Z");
+		Assert.Contains(KING_TALK + first_line("king_audience_cleared"), h.screen());
+		hear_the_king(h);
+		Assert.True(in_town(h), h.screen());
+	}
+
+	[Fact]
+	public void at_paras_house_an_item_is_bought_and_an_order_is_delivered_on_its_day()
+	{
+		CIBHost h = new_game_in_town();
+		CIBBrave b = h.ibbrave;
+		enter_para(h);
+
+		// 買う: 1個目の品を1個
+		CIBItemData item = para_item(1, false);
+		int cash = b.cash();
+		h.press("Z");
+		h.press("DownArrow");
+		h.press("Z");
+		h.press("Z");
+		Assert.Equal(cash - item.item_price(), b.cash());
+		Assert.True(possessed(b, item.item_id()));
+
+		// 発注: 生産出来る1個目の品を最少数
+		CIBItemData order = para_item(1, true);
+		int count = IBCONST.ORDERCOUNT_MIN;
+		cash = b.cash();
+		h.press("LeftCommand");
+		h.press("DownArrow");
+		h.press("Z");
+		h.press("DownArrow");
+		h.press("Z");
+		h.press("Z");
+		Assert.Equal(cash - order.item_order_price(count), b.cash());
+		Assert.Equal(count, b.ibpartners().get_order_ordered(IBPARTNER.para).count());
+		int had = b.itemtimes_all(order.item_id());
+
+		// 発注中はその納品日を話す
+		h.press("Z");
+		CIBPartnerOrder po = b.ibpartners().get_order_ordered(IBPARTNER.para);
+		Assert.Contains(IBTEXT.subcontractor_para_ordered(order.item_name(), po.week_deliver(), po.day_deliver()).Split('\n')[0].TrimEnd('\r'), h.screen());
+
+		// 帰ると町の「その他」の一覧: 3番目がまたパラの家
+		h.press("LeftCommand");
+		h.press("DownArrow");
+		h.press("DownArrow");
+		h.press("Z");
+		Assert.Contains("Canvas/Para/", h.screen());
+		h.press("LeftCommand");
+
+		// 町の一覧から「一日休む」(6番目) を納品日まで
+		h.press("LeftCommand");
+		for (int i = 0; i < 5; i++) h.press("DownArrow");
+		int days = order.item_deliver_days(count);
+		for (int d = 1; d < days; d++) take_day_off(h);
+		Assert.NotNull(b.ibpartners().get_order_ordered(IBPARTNER.para));
+		Assert.Equal(had, b.itemtimes_all(order.item_id()));
+		take_day_off(h);
+		Assert.Null(b.ibpartners().get_order_ordered(IBPARTNER.para));
+		Assert.True(had < b.itemtimes_all(order.item_id()));
+	}
+
+	[Fact]
+	public void para_refuses_a_purchase_the_cash_cannot_pay()
+	{
+		CIBHost h = new_game_in_town();
+		CIBBrave b = h.ibbrave;
+		enter_para(h);
+		CIBItemData item = para_item(1, false);
+		b.ibasset().set_cash(item.item_price() - 1);
+
+		h.press("Z");
+		h.press("DownArrow");
+		h.press("Z");
+		Assert.Contains("Canvas/Para/OrderDialogFrame/Text: " + first_line("para_buydlg_comment_lackedcash"), h.screen());
+		h.press("Z");
+		Assert.Equal(item.item_price() - 1, b.cash());
+		Assert.False(possessed(b, item.item_id()));
+	}
+}
