@@ -1,5 +1,6 @@
 // Starts the game at the title and plays it from standard input: one Unity key name a line (Z, DownArrow,
 // LeftCommand, ...), held for one frame; after each key the screen settles and its texts are printed.
+// A line "clipboard TEXT" puts TEXT on the clipboard, for the licence dialog's paste.
 using System;
 using System.IO;
 using UnityEngine;
@@ -17,6 +18,11 @@ static class Program
 		{
 			line = line.Trim();
 			if (line == "") continue;
+			if (line.StartsWith("clipboard "))
+			{
+				GUIUtility.systemCopyBuffer = line.Substring("clipboard ".Length);
+				continue;
+			}
 			KeyCode key;
 			if (!Enum.TryParse(line, out key))
 			{

@@ -25,6 +25,7 @@ public class CIBPartnerAbilityManager
     //-------------------
     public void init(string csvcontent)
     {
+        abis.Clear();
         CCSVReader csv = new CCSVReader();
         csv.init();
         csv.load_csv(csvcontent);

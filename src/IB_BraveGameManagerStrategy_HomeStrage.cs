@@ -863,7 +863,7 @@ class CIBBraveGameManagerStrategy_HomeStrage : CIBBraveGameManagerStrategy, IUIU
       {
         if (sortcmd.selected_index() == 0)
         {
-          ibbrave.arrange_storage_item();
+          ibbrave.arrange_posses_item();
           se.play(IBSE.OK);
           refresh_item_possess(ilistC);
         }
@@ -1044,6 +1044,7 @@ class CIBBraveGameManagerStrategy_HomeStrage : CIBBraveGameManagerStrategy, IUIU
           if (state == STATE.deliverdlg_ho || state == STATE.deadlinedlg_ho)
           {
             state = STATE.hangover;
+            ibbrave.deliver_order_items();
             se.play(IBSE.MENU);
           }
           else

@@ -30,6 +30,7 @@ public class DisplayTests
 		h.ibbrave.enter_dungeon(IBDungeon.MINE);
 		drv.forward();
 		h.sm.animmng.pushback_command(EAnimationCommand.ENTER_DUNGEON);
+		frame(h);
 		for (int i = 0; i < 600 && h.sm.animmng.is_playing(); i++) frame(h);
 		Assert.False(h.sm.animmng.is_playing());
 		return h;
@@ -51,20 +52,25 @@ public class DisplayTests
 		CIBHost h = enter_mine(out drv);
 		Transform hero = GameObject.Find("Player").transform;
 		CIBPlayerCharacter p = h.ibbrave.char_player();
-		Assert.True(hero.position.x == p.x() && hero.position.y == -p.y(), hero.position.x + "," + hero.position.y + " " + p.x() + "," + p.y() + " " + hero.parent.name);
+		Assert.True(hero.position.x == p.x() && hero.position.y == -p.y());
 
+		float x0 = hero.position.x;
+		float y0 = hero.position.y;
 		step(h, drv);
 		int frames = 0;
-		bool there = false;
-		while (!there && frames < 120)
+		do
 		{
 			frame(h);
 			frames++;
-			there = hero.position.x == p.x() && hero.position.y == -p.y();
-			Assert.Equal(there, !h.sm.animmng.is_playing());
-		}
-		Assert.True(there);
-		Assert.InRange(frames * CIBHost.FRAME, 0.5f, 0.55f);
+			if (frames == 16) // a quarter second after the start: half way
+			{
+				Assert.Equal((x0 + p.x()) / 2, hero.position.x, 3);
+				Assert.Equal((y0 - p.y()) / 2, hero.position.y, 3);
+			}
+		} while (h.sm.animmng.is_playing() && frames < 120);
+		Assert.True(hero.position.x == p.x() && hero.position.y == -p.y());
+		// busy for the half second of the step, free on the frame it ends
+		Assert.InRange(frames * CIBHost.FRAME, 0.5f, 0.5f + 2 * CIBHost.FRAME);
 	}
 
 	[Fact]

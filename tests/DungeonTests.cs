@@ -8,6 +8,18 @@ public class DungeonTests
 {
 	static bool in_town(CIBHost h) { return h.screen().Contains("Canvas/Town/"); }
 
+	// A key, then the dungeon's animation played out (the screen's text may settle before it ends).
+	static void go(CIBHost h, string k)
+	{
+		h.press(k);
+		played(h);
+	}
+
+	static void played(CIBHost h)
+	{
+		for (int i = 0; i < 600 && h.sm.animmng.is_playing(); i++) h.frame();
+	}
+
 	// A new game, through the intro and the king into the town, then Trip → the dungeon of that row.
 	static CIBHost enter(int row)
 	{
@@ -17,7 +29,7 @@ public class DungeonTests
 		Assert.True(in_town(h));
 		foreach (string k in new[] { "DownArrow", "DownArrow", "DownArrow", "Z" }) h.press(k);
 		for (int i = 0; i < row; i++) h.press("DownArrow");
-		h.press("Z");
+		go(h, "Z");
 		return h;
 	}
 
@@ -70,6 +82,20 @@ public class DungeonTests
 		return EDirFlag.NONE;
 	}
 
+	// One step of the way to (tx,ty); a character in the way is attacked instead.
+	static void toward(CIBHost h, int tx, int ty)
+	{
+		CIBPlayerCharacter p = h.ibbrave.char_player();
+		EDirFlag d = first_step(h, tx, ty);
+		Assert.NotEqual(EDirFlag.NONE, d);
+		int dx, dy;
+		IB.get_dirxy(out dx, out dy, d);
+		bool fight = h.ibbrave.current_layer().is_exist_character(p.x() + dx, p.y() + dy);
+		go(h, key(d)); // blocked by the character: the hero only turns to it
+		if (fight) go(h, "Z");
+		Assert.True(p.HP() > 0);
+	}
+
 	[Fact]
 	public void entering_the_mine_walking_and_stepping_back_onto_the_way_in_ends_the_trip_in_the_town()
 	{
@@ -84,14 +110,14 @@ public class DungeonTests
 		EDirFlag d = open_dir(h);
 		int dx, dy;
 		IB.get_dirxy(out dx, out dy, d);
-		h.press(key(d));
+		go(h, key(d));
 		Assert.Equal(l.x_outer_gateway() + dx, p.x());
 		Assert.Equal(l.y_outer_gateway() + dy, p.y());
 		Vector3 hero = GameObject.Find("Player").transform.position;
 		Vector3 camera = h.gm.go_camera.transform.position;
 		Assert.True(hero.x == p.x() && hero.y == -p.y() && camera.x == p.x() && camera.y == -p.y());
 
-		h.press(key(IB.get_dirflag_converse(d)));
+		go(h, key(IB.get_dirflag_converse(d)));
 		Assert.Null(h.ibbrave.current_layer());
 		Assert.True(h.ibbrave.is_evening());
 		Assert.True(in_town(h));
@@ -102,32 +128,19 @@ public class DungeonTests
 	{
 		CIBHost h = enter(0);
 		CDungeonLayer l = h.ibbrave.current_layer();
-		CIBPlayerCharacter p = h.ibbrave.char_player();
 		int target = -1;
 		for (int y = 0; y < l.height() && target == -1; y++)
 			for (int x = 0; x < l.width() && target == -1; x++)
 				if (l.is_exist_character(x, y) && first_step(h, x, y) != EDirFlag.NONE) target = l.character_id(x, y);
 		Assert.NotEqual(-1, target);
 
-		int hits = 0;
 		int ex, ey;
 		l.get_character_pos(out ex, out ey, target);
 		for (int i = 0; i < 400 && ex != -1; i++)
 		{
-			if (Math.Abs(ex - p.x()) + Math.Abs(ey - p.y()) == 1)
-			{
-				h.press(key(IB.get_dirflag(ex - p.x(), ey - p.y()))); // blocked by the enemy: the hero turns to it
-				h.press("Z");
-				hits++;
-			}
-			else
-			{
-				h.press(key(first_step(h, ex, ey)));
-			}
-			Assert.True(p.HP() > 0);
+			toward(h, ex, ey);
 			l.get_character_pos(out ex, out ey, target);
 		}
-		Assert.True(hits > 0);
 		Assert.Equal(-1, ex);
 	}
 
@@ -149,26 +162,28 @@ public class DungeonTests
 		p.get_item(herb, 1);
 		p.get_item(weapon, 1);
 		for (int i = 0; i < 12 && (h.screen().Contains("Canvas/Castle/") || !in_town(h)); i++) h.press("Z");
-		foreach (string k in new[] { "DownArrow", "DownArrow", "DownArrow", "Z", "Z" }) h.press(k);
+		foreach (string k in new[] { "DownArrow", "DownArrow", "DownArrow", "Z", "Z" }) go(h, k);
 		p.set_hp(1);
 
 		h.press("LeftAlt");
 		Assert.Contains(csvdictionary.CCSVDictionary.value("ui_command_item"), h.screen());
 		h.press("Z");
+		h.settle(); // the command list closes, then the item list opens
 		Assert.Contains(IBData.item.item(herb).item_name(), h.screen());
-		for (int i = 0; i < 2 && p.count_item(herb) > 0; i++) h.press("Z"); // the herb is first: its command "use"
+		for (int i = 0; i < 2 && p.count_item(herb) > 0; i++) go(h, "Z"); // the herb is first: its command "use"
 		Assert.Equal(0, p.count_item(herb));
 		Assert.Equal(Math.Min(p.HP_MAX(), 1 + ((CIBHerbData)IBData.item.item(herb)).item_HealP()), p.HP());
 
 		foreach (string k in new[] { "LeftAlt", "Z" }) h.press(k);
-		for (int i = 0; i < 2 && p.equipped_sword() != weapon; i++) h.press("Z"); // now the weapon is first: "equip"
+		h.settle();
+		for (int i = 0; i < 2 && p.equipped_sword() != weapon; i++) go(h, "Z"); // now the weapon is first: "equip"
 		Assert.Equal(weapon, p.equipped_sword());
 		Assert.Contains(IBTEXT.player_equipitem(IBData.item.item(weapon).item_name()), h.screen());
 
 		// back in the dungeon: a step still walks
 		int x = p.x();
 		int y = p.y();
-		h.press(key(open_dir(h)));
+		go(h, key(open_dir(h)));
 		Assert.NotEqual(x + y * 1000, p.x() + p.y() * 1000);
 	}
 
@@ -190,13 +205,7 @@ public class DungeonTests
 		CIBHost h = enter(0);
 		CDungeonLayer l = h.ibbrave.current_layer();
 		CIBPlayerCharacter p = h.ibbrave.char_player();
-		for (int i = 0; i < 300 && h.ibbrave.current_layer() == l; i++)
-		{
-			EDirFlag d = first_step(h, l.x_inner_gateway(), l.y_inner_gateway());
-			Assert.NotEqual(EDirFlag.NONE, d);
-			h.press(key(d));
-			Assert.True(p.HP() > 0);
-		}
+		for (int i = 0; i < 300 && h.ibbrave.current_layer() == l; i++) toward(h, l.x_inner_gateway(), l.y_inner_gateway());
 		CDungeonLayer next = h.ibbrave.current_layer();
 		Assert.Equal(1, next.floor());
 		Assert.Equal(next.x_outer_gateway(), p.x());
@@ -244,12 +253,14 @@ public class DungeonTests
 		EDirFlag back = IB.get_dirflag_converse(d);
 		h.frame(KeyCode.A, (KeyCode)Enum.Parse(typeof(KeyCode), key(back)));
 		h.settle();
+		played(h);
 		Assert.Equal(x, p.x());
 		Assert.Equal(y, p.y());
 		Assert.Equal(back, p.dirflag());
 
 		h.frame(KeyCode.LeftCommand, (KeyCode)Enum.Parse(typeof(KeyCode), key(d)));
-		h.settle();
+		h.frames(IBCONST.MAP_WIDTH);
+		played(h);
 		int dx, dy;
 		IB.get_dirxy(out dx, out dy, d);
 		Assert.Equal(x + dx * n, p.x());

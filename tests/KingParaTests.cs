@@ -21,6 +21,7 @@ public class KingParaTests
 	static void hear_the_king(CIBHost h)
 	{
 		for (int i = 0; i < 10 && h.screen().Contains("Canvas/Castle/"); i++) h.press("Z");
+		h.frames(60);
 	}
 
 	/// A new game as the title starts it, through the intro and the king's first audience into the town.
@@ -44,6 +45,14 @@ public class KingParaTests
 		h.press("DownArrow");
 		h.press("Z");
 		Assert.Contains("Canvas/Para/", h.screen());
+	}
+
+	/// Para's "back": the house closes, then the town opens again.
+	static void leave_para(CIBHost h)
+	{
+		h.press("LeftCommand");
+		h.frames(60);
+		Assert.True(in_town(h), h.screen());
 	}
 
 	/// The item on row `row` of Para's buy list (orderable ones only for the order list).
@@ -71,15 +80,19 @@ public class KingParaTests
 	static void take_day_off(CIBHost h)
 	{
 		h.press("Z");
-		while (h.screen().Contains("Canvas/Town/MessageDialogFrame/")) h.press("Z");
+		h.frames(60);
+		while (h.screen().Contains("Canvas/Town/MessageDialogFrame/"))
+		{
+			h.press("Z");
+			h.frames(60);
+		}
 	}
 
 	[Fact]
 	public void a_new_game_runs_through_the_intro_and_the_kings_audience_into_the_town()
 	{
 		CIBHost h = new_game_in_town();
-		Assert.Equal(1, h.ibbrave.date_week());
-		Assert.Equal(1, h.ibbrave.date_day());
+		Assert.Contains("Canvas/Town/TownCommandFrame/Item/Text: " + CCSVDictionary.value("town_gethome"), h.screen());
 	}
 
 	[Fact]
@@ -133,15 +146,15 @@ public class KingParaTests
 		// 発注中はその納品日を話す
 		h.press("Z");
 		CIBPartnerOrder po = b.ibpartners().get_order_ordered(IBPARTNER.para);
-		Assert.Contains(IBTEXT.subcontractor_para_ordered(order.item_name(), po.week_deliver(), po.day_deliver()).Split('\n')[0].TrimEnd('\r'), h.screen());
+		Assert.Contains("Canvas/Para/TalkTextFrame/Text: " + IBTEXT.subcontractor_para_ordered(order.item_name(), po.week_deliver(), po.day_deliver()).Split('\n')[0].TrimEnd('\r'), h.screen());
 
 		// 帰ると町の「その他」の一覧: 3番目がまたパラの家
-		h.press("LeftCommand");
+		leave_para(h);
 		h.press("DownArrow");
 		h.press("DownArrow");
 		h.press("Z");
 		Assert.Contains("Canvas/Para/", h.screen());
-		h.press("LeftCommand");
+		leave_para(h);
 
 		// 町の一覧から「一日休む」(6番目) を納品日まで
 		h.press("LeftCommand");

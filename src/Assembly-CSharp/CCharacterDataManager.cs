@@ -20,6 +20,7 @@ public class CCharacterDataManager {
 
 		public void init (string csv_content)
 		{
+				chars.Clear ();
 				csv.CCSVReader csv = new csv.CCSVReader ();
 				csv.load_csv (csv_content);
 				CCharacterData character;

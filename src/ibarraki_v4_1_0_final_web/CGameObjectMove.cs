@@ -73,12 +73,9 @@ public class CGameObjectMove : MonoBehaviour
 			return;
 		}
 
-		float rate = (Time.timeSinceLevelLoad - stime) / mtime;
-		if (rate >= 1.0f)
-		{
-			rate = 1.0f;
-			moving = false;
-		}
+		// 移動時間が過ぎたら移動先に着く
+		moving = on_the_move_nextframe();
+		float rate = moving ? (Time.timeSinceLevelLoad - stime) / mtime : 1.0f;
 		px = sx + (dx - sx) * rate;
 		py = sy + (dy - sy) * rate;
 		set_transform();

@@ -8,7 +8,7 @@ public class CSpriteAnimation : MonoBehaviour
 	Dictionary<int,List<Sprite>> anims = new Dictionary<int,List<Sprite>>(); // アニメーションIDごとのスプライト
 	Dictionary<int,int> intervals = new Dictionary<int,int>(); // アニメーションIDごとのキーフレーム間隔
 	int interval_default; // 既定のキーフレーム間隔
-	int id = -1; // 再生中のアニメーションID
+	int id; // 再生中のアニメーションID
 	int index; // 再生中のコマ
 	int loop; // 最後のコマから最初のコマへ戻った回数
 	int frame; // 今のコマを表示したフレーム数
@@ -36,11 +36,6 @@ public class CSpriteAnimation : MonoBehaviour
 	// アニメーションの開始 start_index -1 : 今のコマを続ける
 	public void play(int animid, int start_index = -1)
 	{
-		if (anims.ContainsKey(animid) == false)
-		{
-			return;
-		}
-
 		if (start_index >= 0)
 		{
 			index = start_index;
@@ -77,11 +72,6 @@ public class CSpriteAnimation : MonoBehaviour
 	// 1フレーム進める
 	public void OnUpdate()
 	{
-		if (anims.ContainsKey(id) == false)
-		{
-			return;
-		}
-
 		frame++;
 		if (frame < intervals[id])
 		{

@@ -28,6 +28,17 @@ namespace UnityEngine
 			return copy;
 		}
 
+		/// The components of that type on the active objects of the scene.
+		public static T[] FindObjectsOfType<T>() where T : Object
+		{
+			List<T> found = new List<T>();
+			foreach (Component c in GameObject.all)
+			{
+				if (c is T && c.owner.activeInHierarchy && GameObject.rootlist.Contains(c.owner.root())) found.Add((T)(object)c);
+			}
+			return found.ToArray();
+		}
+
 		public static void Destroy(Object obj)
 		{
 			GameObject go = obj as GameObject;
@@ -39,6 +50,7 @@ namespace UnityEngine
 	public sealed class GameObject : Object
 	{
 		internal static List<GameObject> rootlist = new List<GameObject>();
+		internal static List<Component> all = new List<Component>();
 		internal List<Component> components = new List<Component>();
 		/// Where the missing scene would have held inspector values: the host sets them on each new component.
 		public static Action<Component> component_added;
@@ -67,6 +79,12 @@ namespace UnityEngine
 		{
 			c.owner = this;
 			components.Add(c);
+			all.Add(c);
+		}
+
+		internal GameObject root()
+		{
+			return recttransform.parent == null ? this : recttransform.parent.gameObject.root();
 		}
 
 		public T GetComponent<T>()
@@ -79,16 +97,6 @@ namespace UnityEngine
 			attach(added);
 			if (component_added != null) component_added(added);
 			return (T)(object)added;
-		}
-
-		public T[] GetComponents<T>()
-		{
-			List<T> found = new List<T>();
-			foreach (Component c in components)
-			{
-				if (c is T) found.Add((T)(object)c);
-			}
-			return found.ToArray();
 		}
 
 		/// Breadth-first over the active objects of the scene; a root of that name is created when there is none.
@@ -223,19 +231,13 @@ namespace UnityEngine
 
 namespace UnityEngine.SceneManagement
 {
-	public struct Scene
-	{
-		public GameObject[] GetRootGameObjects() { return GameObject.rootlist.ToArray(); }
-	}
-
 	public static class SceneManager
 	{
-		public static Scene GetActiveScene() { return new Scene(); }
-
 		/// A new, empty scene: the tree is cleared.
 		public static void LoadScene(string name)
 		{
 			GameObject.rootlist.Clear();
+			GameObject.all.Clear();
 		}
 	}
 }

@@ -182,12 +182,12 @@ class CIBBraveGameManagerStrategy
         UFILE.read_buffer("save/" + filename);
 
         SIBBraveSaveFileHeader header;
-        UFILE.pop_buffer<SIBBraveSaveFileHeader>(0, out header);
+        if (UFILE.pop_buffer<SIBBraveSaveFileHeader>(0, out header) != 0) return -1;// failed...
 
         if (!valid_savefileheader(header)) return -1;// failed...
 
         byte[] buffer;
-        UFILE.pop_buffer(Marshal.SizeOf(header), header.buffersize, out buffer);
+        if (UFILE.pop_buffer(Marshal.SizeOf(header), header.buffersize, out buffer) != 0) return -1;// failed...
         memento.set_serialized(buffer, 0);
 
         // load csv

@@ -407,7 +407,7 @@ public class CIBClientManager {
     public int doorkey_flag() {
         if (reliability_level(IBCLIENT.MINISTER) == 1) {
             return 1;
-        } else if (reliability_level(IBCLIENT.MINISTER) == 2) {
+        } else if (reliability_level(IBCLIENT.MINISTER) >= 2) {
             return 3;
         } else {
             return 0;

@@ -541,6 +541,7 @@ class CIBBraveGameManagerStrategy_Tavern : CIBBraveGameManagerStrategy , IUIUpDo
 					{
 						//	発注出来ないよ
 						se.play(IBSE.ERROR,false,1.0f);
+						return ;
 					}
 				}
 				else

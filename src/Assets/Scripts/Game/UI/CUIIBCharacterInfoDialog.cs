@@ -48,7 +48,6 @@ public class CUIIBCharacterInfoDialog : MonoBehaviour, IUIUpDownBox_Notify
 		godp = transform.FindChild( dp_goname ).gameObject;
 		gopage = transform.FindChild( page_goname ).gameObject;
 
-		golabel.GetComponent<Text>().text = IBTEXT.HOME_INFO_LABEL;
 		updown.init( gameObject, 0.25f, this, null );
 	}
 
@@ -67,6 +66,7 @@ public class CUIIBCharacterInfoDialog : MonoBehaviour, IUIUpDownBox_Notify
 		if ( page == 0 )
 		{
 			CIBResumeData resume = IBData.resume.resume( resumeind );
+			golabel.GetComponent<Text>().text = string.Empty;
 			goname.GetComponent<Text>().text = resume.name();
 			goimage.GetComponent<Image>().sprite = IBSPRITE.get_charimg( player_img(), 0, 0, true, 0 );
 			gotext.GetComponent<Text>().text = resume.outline() + "\n" + resume.bonus_text();
@@ -77,6 +77,7 @@ public class CUIIBCharacterInfoDialog : MonoBehaviour, IUIUpDownBox_Notify
 		else
 		{
 			CCharacterData c = IBData.character.character( page - 1 );
+			golabel.GetComponent<Text>().text = IBTEXT.HOME_INFO_LABEL;
 			goname.GetComponent<Text>().text = c.name();
 			goimage.GetComponent<Image>().sprite = IBSPRITE.get_charimg( "character/" + c.img(), 0, 0, false, 0 );
 			gotext.GetComponent<Text>().text = IBTEXT.home_info_outline( c.outline(), c.dropitem_str(), c.dungeon_living() );
