@@ -214,6 +214,36 @@ public class DungeonTests
 	}
 
 	[Fact]
+	public void broken_down_by_an_enemy_the_hero_wakes_at_home_the_next_day_and_pays_for_drink()
+	{
+		CIBHost h = enter(0);
+		CDungeonLayer l = h.ibbrave.current_layer();
+		CIBPlayerCharacter p = h.ibbrave.char_player();
+		int cash = h.ibbrave.cash();
+		int day = h.ibbrave.adate();
+		p.set_hp(1);
+		for (int i = 0; i < 400 && h.ibbrave.current_layer() != null; i++)
+		{
+			int target = -1;
+			for (int y = 0; y < l.height() && target == -1; y++)
+				for (int x = 0; x < l.width() && target == -1; x++)
+					if (l.is_exist_character(x, y) && first_step(h, x, y) != EDirFlag.NONE) target = l.character_id(x, y);
+			int ex, ey;
+			l.get_character_pos(out ex, out ey, target);
+			EDirFlag d = first_step(h, ex, ey);
+			int dx, dy;
+			IB.get_dirxy(out dx, out dy, d);
+			go(h, key(d));
+			if (l.is_exist_character(p.x() + dx, p.y() + dy)) go(h, "Z");
+		}
+		Assert.Null(h.ibbrave.current_layer());
+		Assert.False(h.ibbrave.is_evening());
+		Assert.Equal(cash - IBCONST.ALCOHOLCOST, h.ibbrave.cash());
+		Assert.True(h.screen().Contains("Canvas/HomeStrage/"));
+		Assert.True(h.ibbrave.adate() > day);
+	}
+
+	[Fact]
 	public void the_alpine_offered_in_the_town_is_generated_and_entered()
 	{
 		CIBHost h = enter(3);

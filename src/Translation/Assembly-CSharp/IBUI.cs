@@ -122,7 +122,7 @@ public class CIBUserInterface : MonoBehaviour
 
 	public void show_itemcommand()
 	{
-		itemcmdlist.set_item(0, null, "-");
+		itemcmdlist.set_item(0, null, CCSVDictionary.value("ui_itemcommand_use"));
 		itemcmdlist.set_visible(true);
 	}
 	public void show_itemcommand_equip()
