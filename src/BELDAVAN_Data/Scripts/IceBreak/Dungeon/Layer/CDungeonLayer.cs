@@ -505,7 +505,7 @@ public class CDungeonLayer {
 		}
 
 		//部屋の場合
-		if((int)mapblocktype(x, y) == (int)EBlockType.NONE) {
+		if((int)mapblocktype(x, y) == (int)EBlockType.Floor) {
 			set_visited_room(dgstruct.get_roomid_included_pos(x, y), visited);
 
 		//内ゲートの場合
