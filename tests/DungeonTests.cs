@@ -23,11 +23,8 @@ public class DungeonTests
 	// A new game, through the intro and the king into the town, then Trip → the dungeon of that row.
 	static CIBHost enter(int row)
 	{
-		CIBHost h = Game.start();
-		h.begin_new_game();
-		for (int i = 0; i < 12 && (h.screen().Contains("Canvas/Castle/") || !in_town(h)); i++) h.press("Z");
-		Assert.True(in_town(h));
-		foreach (string k in new[] { "DownArrow", "DownArrow", "DownArrow", "Z" }) h.press(k);
+		CIBHost h = Game.town();
+		Game.press(h, "DownArrow", "DownArrow", "DownArrow", "Z");
 		for (int i = 0; i < row; i++) h.press("DownArrow");
 		go(h, "Z");
 		return h;

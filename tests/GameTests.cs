@@ -14,4 +14,19 @@ static class Game
 		Directory.CreateDirectory(dir);
 		return CIBHost.start(dir);
 	}
+
+	/// A new game as the title begins it behind the licence check, through the intro and the king's first audience into the town.
+	public static CIBHost town(string dir = null)
+	{
+		CIBHost h = dir == null ? start() : CIBHost.start(dir);
+		h.begin_new_game();
+		for (int i = 0; i < 12 && (h.screen().Contains("Canvas/Castle/") || !h.screen().Contains("Canvas/Town/")); i++) h.press("Z");
+		Assert.Contains("Canvas/Town/TownCommandFrame/", h.screen());
+		return h;
+	}
+
+	public static void press(CIBHost h, params string[] keys)
+	{
+		foreach (string k in keys) h.press(k);
+	}
 }

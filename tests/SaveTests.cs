@@ -16,9 +16,7 @@ public class SaveTests : IClassFixture<SaveTests.SavedGame>
 		public SavedGame()
 		{
 			dir = newdir();
-			CIBHost h = CIBHost.start(dir);
-			h.begin_new_game();
-			for (int i = 0; i < 12 && (h.screen().Contains("Canvas/Castle/") || !h.screen().Contains("Canvas/Town/")); i++) h.press("Z");
+			CIBHost h = Game.town(dir);
 			CIBBrave b = h.ibbrave;
 			b.take_day_off();
 			b.buy_item(1);

@@ -6,25 +6,10 @@ public class ShopTests
 {
 	const string TAVERN_TALK = "Canvas/Tavern/TalkTextFrame/Text: ";
 
-	/// A new game as the title starts it, through the intro and the king's first audience into the town.
-	static CIBHost new_game_in_town()
-	{
-		CIBHost h = Game.start();
-		h.begin_new_game();
-		for (int i = 0; i < 12 && (h.screen().Contains("Canvas/Castle/") || !h.screen().Contains("Canvas/Town/")); i++) h.press("Z");
-		Assert.Contains("Canvas/Town/TownCommandFrame/", h.screen());
-		return h;
-	}
-
-	static void press(CIBHost h, params string[] keys)
-	{
-		foreach (string k in keys) h.press(k);
-	}
-
 	/// Town: the "misc" list (5th entry), then its `row`-th entry (1 the tavern, 2 the smith).
 	static void enter(CIBHost h, int row, string root)
 	{
-		press(h, "DownArrow", "DownArrow", "DownArrow", "DownArrow", "Z");
+		Game.press(h, "DownArrow", "DownArrow", "DownArrow", "DownArrow", "Z");
 		for (int i = 1; i < row; i++) h.press("DownArrow");
 		h.press("Z");
 		Assert.Contains("Canvas/" + root + "/CommandFrame/", h.screen());
@@ -35,7 +20,7 @@ public class ShopTests
 	{
 		h.press("LeftCommand");
 		h.frames(60);
-		press(h, "LeftCommand", "DownArrow", "DownArrow", "DownArrow", "DownArrow", "DownArrow");
+		Game.press(h, "LeftCommand", "DownArrow", "DownArrow", "DownArrow", "DownArrow", "DownArrow");
 		Assert.Contains("> Canvas/Town/TownCommandFrame/Item/Text: " + csvdictionary.CCSVDictionary.value("town_takedayoff"), h.screen());
 	}
 
@@ -89,7 +74,7 @@ public class ShopTests
 	[Fact]
 	public void the_smith_sells_a_weapon_and_a_shield_and_delivers_an_order_made_with_its_materials_on_its_day()
 	{
-		CIBHost h = new_game_in_town();
+		CIBHost h = Game.town();
 		CIBBrave b = h.ibbrave;
 		enter(h, 2, "Blacksmith");
 
@@ -98,10 +83,10 @@ public class ShopTests
 		CIBItemData weapon = smith_item(i => i.is_type_weapon(), i => true, out row);
 		CIBItemData shield = smith_item(i => i.is_type_shield(), i => true, out row);
 		int cash = b.cash();
-		press(h, "Z", "DownArrow", "Z");
+		Game.press(h, "Z", "DownArrow", "Z");
 		Assert.Equal(cash - weapon.item_price(), b.cash());
 		Assert.True(possessed(b, weapon.item_id()));
-		press(h, "LeftCommand", "DownArrow", "Z", "DownArrow", "Z");
+		Game.press(h, "LeftCommand", "DownArrow", "Z", "DownArrow", "Z");
 		Assert.Equal(cash - weapon.item_price() - shield.item_price(), b.cash());
 		Assert.True(possessed(b, shield.item_id()));
 		Assert.Contains("Canvas/Blacksmith/InfoFrame/Cash: " + b.cash() + "G", h.screen());
@@ -114,9 +99,9 @@ public class ShopTests
 		b.buy_item(material, count);
 		cash = b.cash();
 		int had = b.count_item(item.item_id());
-		press(h, "LeftCommand", "DownArrow", "Z");
+		Game.press(h, "LeftCommand", "DownArrow", "Z");
 		down(h, row);
-		press(h, "Z", "Z");
+		Game.press(h, "Z", "Z");
 		Assert.Equal(cash - item.item_order_price(count), b.cash());
 		Assert.Equal(mats, b.itemtimes_all(material));
 		CIBPartnerOrder po = b.ibpartners().get_order_ordered(IBPARTNER.smith);
@@ -136,7 +121,7 @@ public class ShopTests
 	[Fact]
 	public void the_tavern_barman_gives_his_advice_and_a_partner_delivers_an_order_on_its_day()
 	{
-		CIBHost h = new_game_in_town();
+		CIBHost h = Game.town();
 		CIBBrave b = h.ibbrave;
 		enter(h, 1, "Tavern");
 		Assert.Contains(TAVERN_TALK + IBTAVERN.get_greeting(IBTAVERN.NO_CONTACT), h.screen());
@@ -153,7 +138,7 @@ public class ShopTests
 		int count = IBCONST.ORDERCOUNT_MIN;
 		int cash = b.cash();
 		int had = b.count_item(abi.item_id);
-		press(h, "DownArrow", "Z", "DownArrow", "Z", "Z");
+		Game.press(h, "DownArrow", "Z", "DownArrow", "Z", "Z");
 		Assert.Equal(cash - abi.price(count), b.cash());
 		CIBPartnerOrder po = b.ibpartners().get_order_ordered(IBPARTNER.rookie);
 		Assert.Equal(abi.item_id, po.itemid());
@@ -172,7 +157,7 @@ public class ShopTests
 	[Fact]
 	public void the_smith_refuses_a_purchase_or_an_order_the_cash_or_the_materials_cannot_cover()
 	{
-		CIBHost h = new_game_in_town();
+		CIBHost h = Game.town();
 		CIBBrave b = h.ibbrave;
 		enter(h, 2, "Blacksmith");
 		int row;
@@ -180,9 +165,9 @@ public class ShopTests
 		int count = IBCONST.ORDERCOUNT_MIN;
 
 		// 材料なし: 注文出来ない
-		press(h, "DownArrow", "DownArrow", "Z");
+		Game.press(h, "DownArrow", "DownArrow", "Z");
 		down(h, row);
-		press(h, "Z");
+		Game.press(h, "Z");
 		Assert.Contains("OrderDialogFrame/Text: " + csvdictionary.CCSVDictionary.value("smith_orderdlg_comment_lackedmaterials"), h.screen());
 		int cash = b.cash();
 		h.press("Z");
@@ -201,7 +186,7 @@ public class ShopTests
 
 		CIBItemData weapon = smith_item(i => i.is_type_weapon(), i => true, out row);
 		b.ibasset().set_cash(weapon.item_price() - 1);
-		press(h, "LeftCommand", "LeftCommand", "UpArrow", "UpArrow", "Z", "DownArrow", "Z");
+		Game.press(h, "LeftCommand", "LeftCommand", "UpArrow", "UpArrow", "Z", "DownArrow", "Z");
 		Assert.Contains("ExplainFrame/Text: " + csvdictionary.CCSVDictionary.value("subcontractor_blacksmith_notenoughmoney"), h.screen());
 		Assert.False(possessed(b, weapon.item_id()));
 		Assert.Equal(weapon.item_price() - 1, b.cash());
@@ -210,19 +195,19 @@ public class ShopTests
 	[Fact]
 	public void a_tavern_order_refused_for_lack_of_cash_goes_through_once_the_count_is_lowered()
 	{
-		CIBHost h = new_game_in_town();
+		CIBHost h = Game.town();
 		CIBBrave b = h.ibbrave;
 		CIBPartnerAbility abi = IBData.partnerability.get_ability(IBPARTNER.rookie)[0];
 		int count = IBCONST.ORDERCOUNT_MIN;
 		b.ibasset().set_cash(abi.price(count + 1) - 1);
 		enter(h, 1, "Tavern");
 
-		press(h, "DownArrow", "Z", "DownArrow", "Z", "DownArrow");
+		Game.press(h, "DownArrow", "Z", "DownArrow", "Z", "DownArrow");
 		Assert.Contains("OrderDialogFrame/Text: " + csvdictionary.CCSVDictionary.value("tavern_orderdlg_comment_lackedcash"), h.screen());
 		h.press("Z");
 		Assert.Null(b.ibpartners().get_order_ordered(IBPARTNER.rookie));
 
-		press(h, "UpArrow", "Z");
+		Game.press(h, "UpArrow", "Z");
 		Assert.Equal(count, b.ibpartners().get_order_ordered(IBPARTNER.rookie).count());
 		Assert.Equal(abi.price(count + 1) - 1 - abi.price(count), b.cash());
 	}

@@ -7,21 +7,6 @@ using csvdictionary;
 // Jobs 7 and 8: the town (command lists, info frame, a day off) and the home (storage, money, information, record, sleep).
 public class TownTests
 {
-	// A new game, through the intro and the king's audience into the town.
-	static CIBHost town()
-	{
-		CIBHost h = Game.start();
-		h.begin_new_game();
-		for (int i = 0; i < 12 && (h.screen().Contains("Canvas/Castle/") || !h.screen().Contains("Canvas/Town/")); i++) h.press("Z");
-		Assert.Contains("Canvas/Town/TownCommandFrame/", h.screen());
-		return h;
-	}
-
-	static void press(CIBHost h, params string[] keys)
-	{
-		foreach (string k in keys) h.press(k);
-	}
-
 	// The texts shown at the end of that path, top to bottom (first line of each).
 	static List<string> lines(CIBHost h, string path)
 	{
@@ -59,12 +44,12 @@ public class TownTests
 	[Fact]
 	public void town_commands_explain_themselves_and_a_day_off_lists_the_deadlines_and_deliveries()
 	{
-		CIBHost h = town();
+		CIBHost h = Game.town();
 		CIBBrave b = h.ibbrave;
 		Assert.Equal(new List<string> { V("town_gethome"), V("town_audience"), V("town_getorders"), V("town_trip"), V("town_misc"), V("town_takedayoff") }, lines(h, "Town/TownCommandFrame/Item/Text"));
 		h.press("DownArrow");
 		Assert.Equal(V("town_audience_outline"), line(h, "Town/TownExplainFrame/Text"));
-		press(h, "DownArrow", "DownArrow", "Z");   // 冒険: the trip list
+		Game.press(h, "DownArrow", "DownArrow", "Z");   // 冒険: the trip list
 		Assert.Equal(V("town_trip_mine"), line(h, "Town/TownCommandFrame/Item/Text"));
 		Assert.Equal(V("town_trip_mine_outline"), line(h, "Town/TownExplainFrame/Text"));
 		h.press("LeftCommand");                    // back to the street
@@ -113,44 +98,44 @@ public class TownTests
 	[Fact]
 	public void home_stores_takes_out_arranges_sells_shows_monsters_records_and_sleeps()
 	{
-		CIBHost h = town();
+		CIBHost h = Game.town();
 		CIBBrave b = h.ibbrave;
 		b.char_player().get_item(103, 4);          // 鉄鉱石, 薬草, 木の剣
 		b.char_player().get_item(30, 3);
 		b.char_player().get_item(1, 30);
 		h.press("Z");                              // 自宅
-		press(h, "Z", "Z", "LeftCommand");         // しまう: the first possession
+		Game.press(h, "Z", "Z", "LeftCommand");         // しまう: the first possession
 		Assert.Equal(103, b.itemid_homestrage(0));
 		Assert.Equal(2, b.num_item());
-		press(h, "DownArrow", "Z", "Z", "LeftCommand");   // 取り出す: it comes back last
+		Game.press(h, "DownArrow", "Z", "Z", "LeftCommand");   // 取り出す: it comes back last
 		Assert.Equal(-1, b.itemid_homestrage(0));
 		Assert.Equal(new List<int> { 30, 1, 103 }, new List<int> { b.itemid_posses(0), b.itemid_posses(1), b.itemid_posses(2) });
 
-		press(h, "DownArrow", "Z", "UpArrow", "Z"); // 持ち物を売る, 整理
+		Game.press(h, "DownArrow", "Z", "UpArrow", "Z"); // 持ち物を売る, 整理
 		Assert.Equal(new List<string> { V("home_possess_list"), "木の剣", "薬草", "鉄鉱石" }, lines(h, "ItemListC/Item/Text"));
 		int price = IBCONST.get_giveaway_price(1, 30);
 		int cash = b.cash();
-		press(h, "DownArrow", "Z", "Z", "LeftCommand");   // 木の剣 → 売る
+		Game.press(h, "DownArrow", "Z", "Z", "LeftCommand");   // 木の剣 → 売る
 		Assert.Equal(cash + price, b.cash());
 		Assert.Equal(2, b.num_item());
 		Assert.Equal(b.cash() + "G", line(h, "HomeStrage/InfoFrame/Cash"));
 
-		press(h, "DownArrow", "DownArrow", "DownArrow", "Z", "RightArrow");   // 情報, the first monster
+		Game.press(h, "DownArrow", "DownArrow", "DownArrow", "Z", "RightArrow");   // 情報, the first monster
 		Assert.Equal(V("home_info_label"), line(h, "CharacterInfoFrame/Label"));
 		h.press("Z");
 
-		press(h, "DownArrow", "Z");                // 記録
+		Game.press(h, "DownArrow", "Z");                // 記録
 		string[] saved = Directory.GetFiles(Path.Combine(Application.persistentDataPath, "save"), "*.ibs");
 		Assert.Single(saved);
 		Assert.Equal(IBTEXT.home_saved(Path.GetFileName(saved[0])), line(h, "ErrorDialogFrame/Text"));
 		h.press("Z");
 
 		int adate = b.adate();
-		press(h, "DownArrow", "Z");                // 寝る
+		Game.press(h, "DownArrow", "Z");                // 寝る
 		Assert.Equal(adate + 1, b.adate());
 		Assert.Equal(IBTEXT.ui_town_dialog_today_is(b.date_week(), b.date_day()), line(h, "HomeStrage/MessageDialogFrame/Text"));
 		Assert.Equal(IBTEXT.date(b.date_week(), b.date_day()), line(h, "HomeStrage/InfoFrame/Date"));
-		press(h, "Z", "DownArrow", "Z");           // 出かける
+		Game.press(h, "Z", "DownArrow", "Z");           // 出かける
 		Assert.Equal(IBTEXT.date(b.date_week(), b.date_day()), line(h, "Town/InfoFrame/Date"));
 		Assert.DoesNotContain("Canvas/HomeStrage/", h.screen());
 	}
@@ -158,9 +143,9 @@ public class TownTests
 	[Fact]
 	public void borrowing_needs_the_merchants_trust_and_repaying_the_whole_debt_in_cash()
 	{
-		CIBHost h = town();
+		CIBHost h = Game.town();
 		CIBBrave b = h.ibbrave;
-		press(h, "Z", "DownArrow", "DownArrow", "DownArrow", "DownArrow", "Z");   // 自宅, 借りる
+		Game.press(h, "Z", "DownArrow", "DownArrow", "DownArrow", "DownArrow", "Z");   // 自宅, 借りる
 		Assert.False(b.is_borrowed());
 		Assert.Null(line(h, "ErrorDialogFrame/Text"));
 
@@ -185,16 +170,16 @@ public class TownTests
 	[Fact]
 	public void knocked_out_the_hero_loses_a_day_at_home_but_not_that_days_delivery()
 	{
-		CIBHost h = town();
+		CIBHost h = Game.town();
 		CIBBrave b = h.ibbrave;
 		int item = para_item();
 		b.order_para(item, IBCONST.ORDERCOUNT_MIN);
 		CIBPartnerOrder o = b.ibpartners().order(0);
 		h.press("UpArrow");
-		while (b.adate() + 1 < o.adate_deliver()) press(h, "Z", "Z");   // days off in town
+		while (b.adate() + 1 < o.adate_deliver()) Game.press(h, "Z", "Z");   // days off in town
 		h.sm.set_strategy(7, 1, null);             // as the dungeon does when HP reaches 0
 		h.settle();
-		press(h, "Z", "Z");                        // that day's deadlines and deliveries
+		Game.press(h, "Z", "Z");                        // that day's deadlines and deliveries
 		Assert.Equal(V("home_message_hangover"), line(h, "ErrorDialogFrame/Text"));
 		h.press("Z");
 		Assert.Equal(o.adate_deliver() + 1, b.adate());

@@ -42,8 +42,9 @@ namespace UnityEngine
 		public static void Destroy(Object obj)
 		{
 			GameObject go = obj as GameObject;
-			if (go != null) go.transform.parent = null;
-			if (go != null) GameObject.rootlist.Remove(go);
+			if (go == null) return;
+			go.transform.parent = null;
+			GameObject.rootlist.Remove(go);
 		}
 	}
 
@@ -57,8 +58,6 @@ namespace UnityEngine
 		internal List<GameObject> children = new List<GameObject>();
 		bool active = true;
 		RectTransform recttransform;
-
-		public GameObject() : this("New Game Object") { }
 
 		public GameObject(string name)
 		{
@@ -165,7 +164,6 @@ namespace UnityEngine
 
 	public class Behaviour : Component
 	{
-		public bool enabled = true;
 	}
 
 	public class MonoBehaviour : Behaviour
