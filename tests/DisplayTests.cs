@@ -99,9 +99,8 @@ public class DisplayTests
 
 		Transform map = h.sm.go_minimap.transform;
 		Assert.True(map.FindChild(from).gameObject.activeSelf);
-		int x = layer.x_inner_gateway();
-		int y = layer.y_inner_gateway();
-		Assert.False(layer.is_visited(x, y, true));
+		int x = 0, y = 0;
+		while (layer.is_visited(x, y, true) || (x == p.x() && y == p.y())) if (++x == layer.width()) { x = 0; y++; }
 		Assert.False(map.FindChild("cell(" + x + "," + y + ")").gameObject.activeSelf);
 	}
 

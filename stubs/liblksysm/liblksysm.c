@@ -16,6 +16,9 @@
  *   hv_y = its column / row), kept 2 cells inside its cell, so rooms are at
  *   least 4 cells apart and never touch the map edge. Cells of the middle
  *   grid rows may instead hold a node (isnode = 1): a 1x1 junction.
+ *   Rooms are at least 5 high (the mountain's at least 3), and side paths
+ *   meet them clear of the two rows at each corner, where the Tower walls in
+ *   its extra gateways.
  *   Rooms of the top and bottom grid rows are real rooms (at least 3x3):
  *   nothing lies above the top ones, below the bottom ones, left of the
  *   first column or right of the last, so the gateway searches of the
@@ -93,6 +96,10 @@ static int rright(const dg_room *r, int k) { return r->x + r->width - 1 - (r->is
 /* a value in lo..hi, away from both ends when there is room for it */
 static int inner(layout *L, int lo, int hi) { return hi - lo >= 2 ? rrange(L, lo + 1, hi - 1) : rrange(L, lo, hi); }
 
+/* the row where a side path meets a room: clear of the two rows at each corner, where the
+   Tower walls in its extra gateways (CIBDangeonGenerator_Tower.set_ex_innergate_door/outergate) */
+static int siderow(layout *L, int h) { return h >= 5 ? rrange(L, 2, h - 3) : inner(L, 0, h - 1); }
+
 static layout *get(int handle)
 {
     return (handle >= 1 && handle <= MAX_LAYOUTS) ? slots[handle - 1] : NULL;
@@ -122,8 +129,8 @@ static void connect(layout *L, int a, int b, int horizontal, int ka, int kb)
     L->paths[p].length = 0;
     if (horizontal) {
         int xm, ya, yb;
-        if (ka < 0) ka = inner(L, 0, A->height - 1);
-        if (kb < 0) kb = inner(L, 0, B->height - 1);
+        if (ka < 0) ka = siderow(L, A->height);
+        if (kb < 0) kb = siderow(L, B->height);
         ya = A->y + ka; yb = B->y + kb;
         xm = rrange(L, rright(A, 0) + 2, rleft(B, 0) - 2);
         walk(L, p, rright(A, ka) + 1, ya);
@@ -179,7 +186,7 @@ static void generate(layout *L)
                 R->width = rrange(L, 2 * (R->height - 1) + 3, aw);
             } else {
                 R->width = rrange(L, aw / 2 > 3 ? aw / 2 : 3, aw);
-                R->height = rrange(L, ah / 2 > 3 ? ah / 2 : 3, ah);
+                R->height = rrange(L, ah / 2 > 5 ? ah / 2 : 5, ah);
             }
             R->x = rrange(L, x0, x1 - R->width + 1);
             R->y = rrange(L, y0, y1 - R->height + 1);
