@@ -156,8 +156,10 @@ public class DungeonTests
 		CIBPlayerCharacter p = h.ibbrave.char_player();
 		int herb = first_item(i => i.is_type_herb());
 		int weapon = first_item(i => i.is_type_weapon());
+		int shield = first_item(i => i.is_type_shield());
 		p.get_item(herb, 1);
 		p.get_item(weapon, 1);
+		p.get_item(shield, 1);
 		for (int i = 0; i < 12 && (h.screen().Contains("Canvas/Castle/") || !in_town(h)); i++) h.press("Z");
 		foreach (string k in new[] { "DownArrow", "DownArrow", "DownArrow", "Z", "Z" }) go(h, k);
 		p.set_hp(1);
@@ -167,15 +169,28 @@ public class DungeonTests
 		h.press("Z");
 		h.settle(); // the command list closes, then the item list opens
 		Assert.Contains(IBData.item.item(herb).item_name(), h.screen());
-		for (int i = 0; i < 2 && p.count_item(herb) > 0; i++) go(h, "Z"); // the herb is first: its command "use"
+		h.press("Z"); // the herb is first: its commands show, and cancel keeps it
+		Assert.Contains(csvdictionary.CCSVDictionary.value("ui_itemcommand_use"), h.screen());
+		Assert.Contains(csvdictionary.CCSVDictionary.value("ui_itemcommand_dump"), h.screen());
+		h.press("LeftCommand");
+		Assert.DoesNotContain(csvdictionary.CCSVDictionary.value("ui_itemcommand_dump"), h.screen());
+		Assert.Equal(1, p.count_item(herb));
+		h.press("Z");
+		go(h, "Z"); // "use"
 		Assert.Equal(0, p.count_item(herb));
 		Assert.Equal(Math.Min(p.HP_MAX(), 1 + ((CIBHerbData)IBData.item.item(herb)).item_HealP()), p.HP());
 
 		foreach (string k in new[] { "LeftAlt", "Z" }) h.press(k);
 		h.settle();
-		for (int i = 0; i < 2 && p.equipped_sword() != weapon; i++) go(h, "Z"); // now the weapon is first: "equip"
+		h.press("Z"); // now the weapon is first: "equip"
+		Assert.Contains(csvdictionary.CCSVDictionary.value("ui_itemcommand_equip"), h.screen());
+		go(h, "Z");
 		Assert.Equal(weapon, p.equipped_sword());
 		Assert.Contains(IBTEXT.player_equipitem(IBData.item.item(weapon).item_name()), h.screen());
+
+		foreach (string k in new[] { "LeftAlt", "Z", "DownArrow", "Z", "DownArrow", "Z", "LeftCommand" }) h.press(k); // the shield: "dump"
+		Assert.Equal(0, p.count_item(shield));
+		Assert.Equal(weapon, p.item_id(0));
 
 		// back in the dungeon: a step still walks
 		int x = p.x();

@@ -15,11 +15,18 @@ static class Game
 		return CIBHost.start(dir);
 	}
 
-	/// A new game as the title begins it behind the licence check, through the intro and the king's first audience into the town.
-	public static CIBHost town(string dir = null)
+	/// A new game as the title begins it behind the licence check, through the intro and the king's first audience into the town;
+	/// with `resume`, from Start's résumé dialog (OK on the first résumé).
+	public static CIBHost town(string dir = null, bool resume = false)
 	{
 		CIBHost h = dir == null ? start() : CIBHost.start(dir);
-		h.begin_new_game();
+		if (resume)
+		{
+			h.sm.uititle.transform.FindChild("ResumeDialog").GetComponent<CUIIBResumeDialog>().show();
+			h.settle();
+			h.press("Z");
+		}
+		else h.begin_new_game();
 		for (int i = 0; i < 12 && (h.screen().Contains("Canvas/Castle/") || !h.screen().Contains("Canvas/Town/")); i++) h.press("Z");
 		Assert.Contains("Canvas/Town/TownCommandFrame/", h.screen());
 		return h;

@@ -41,6 +41,7 @@ public class GeneratorTests
 				{
 					Assert.True(reachable(layer, layer.x_outer_gateway(), layer.y_outer_gateway(), layer.x_inner_gateway(), layer.y_inner_gateway()), "dungeon " + d + " layer " + i);
 				}
+				if (layer.is_exist_inner_exgateway()) Assert.Same(layer, dungeon.get_outer_layer(dungeon.get_inner_layer(layer, true), true));
 				if (d == IBDungeon.ALPINE) continue;
 				Assert.True(layer.num_monster() > 0);
 				int walls = 0, minerals = 0, drops = 0;

@@ -104,6 +104,7 @@ public class KingParaTests
 		Assert.Contains(KING_TALK + first_line("king_audience"), h.screen());
 		hear_the_king(h);
 		Assert.True(in_town(h), h.screen());
+		Assert.Contains("> Canvas/Town/TownCommandFrame/Item/Text: " + CCSVDictionary.value("town_audience"), h.screen());
 
 		h.ibbrave.clientmanager()._client(IBCLIENT.GENERAL).reliability().set(3, 0);
 		h.press("Z");
@@ -184,5 +185,14 @@ public class KingParaTests
 		h.press("Z");
 		Assert.Equal(item.item_price() - 1, b.cash());
 		Assert.False(possessed(b, item.item_id()));
+
+		// bought in bulk: the bag's room exactly, then with the bag full; no stack of 0 anywhere
+		b.ibasset().set_cash(item.item_price() * 100);
+		Assert.Equal(0, b.buy_item(item.item_id(), b.char_player().count_empty(item.item_id())));
+		Assert.Equal(0, b.buy_item(item.item_id(), 1));
+		Assert.Equal(IBCONST.POSSESS_MAX, b.num_item());
+		for (int i = 0; i < b.num_item(); i++) Assert.NotEqual(0, b.itemtimes_posses(i));
+		for (int i = 0; i < b.num_homestrage(); i++) Assert.False(b.itemid_homestrage(i) != -1 && b.itemtimes_homestrage(i) == 0);
+		Assert.Equal(1, b.ibasset().count_item(item.item_id()));
 	}
 }

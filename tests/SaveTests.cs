@@ -150,7 +150,9 @@ public class SaveTests : IClassFixture<SaveTests.SavedGame>
 		{
 			choose(h, file);
 			Assert.Equal("セーブデータを読み込めませんでした。", line(h, "Title/ErrorDialogFrame/Text"));
-			h.press("Z");
+			h.press("DownArrow");                  // the list under the dialog does not move
+			Assert.Contains("> Canvas/Title/GameSaveDataFrame/Item/Text: " + file, h.screen());
+			h.press(file == "garbage.ibs" ? "LeftCommand" : "Z");
 			Assert.Null(line(h, "Title/ErrorDialogFrame/Text"));
 			Assert.True(h.sm.uititle.is_mode_savedata());
 		}

@@ -207,7 +207,9 @@ public class ShopTests
 		h.press("Z");
 		Assert.Null(b.ibpartners().get_order_ordered(IBPARTNER.rookie));
 
-		Game.press(h, "UpArrow", "Z");
+		Game.press(h, "LeftCommand", "Z");        // reopened: the count shown, and its message
+		Assert.Contains("OrderDialogFrame/Text: " + csvdictionary.CCSVDictionary.value("tavern_orderdlg_comment"), h.screen());
+		h.press("Z");
 		Assert.Equal(count, b.ibpartners().get_order_ordered(IBPARTNER.rookie).count());
 		Assert.Equal(abi.price(count + 1) - 1 - abi.price(count), b.cash());
 	}

@@ -102,6 +102,24 @@ public class TitleTests
 	}
 
 	[Fact]
+	public void ok_moved_from_a_key_to_a_pad_direction_no_longer_answers_to_the_key()
+	{
+		CIBHost h = open_keyconfig();
+		foreach (string key in new[] { "UpArrow", "DownArrow", "LeftArrow", "RightArrow", "RightArrow", "X", "A", "LeftAlt", "LeftShift", "Z" })
+		{
+			h.press(key);
+		}
+		Assert.Contains("OK = JoystickRight\n", configini());
+		Assert.True(h.sm.uititle.is_mode_gamestart());
+
+		// the licence item: Z no longer opens it, the pad direction does
+		Game.press(h, "DownArrow", "DownArrow", "DownArrow", "Z");
+		Assert.False(h.sm.uititle.is_mode_licensekey());
+		h.press("RightArrow");
+		Assert.True(h.sm.uititle.is_mode_licensekey());
+	}
+
+	[Fact]
 	public void held_direction_is_bound_to_one_row_only()
 	{
 		CIBHost h = open_keyconfig();

@@ -98,7 +98,7 @@ public class TownTests
 	[Fact]
 	public void home_stores_takes_out_arranges_sells_shows_monsters_records_and_sleeps()
 	{
-		CIBHost h = Game.town();
+		CIBHost h = Game.town(null, true);
 		CIBBrave b = h.ibbrave;
 		b.char_player().get_item(103, 4);          // 鉄鉱石, 薬草, 木の剣
 		b.char_player().get_item(30, 3);
@@ -138,6 +138,14 @@ public class TownTests
 		Game.press(h, "Z", "DownArrow", "Z");           // 出かける
 		Assert.Equal(IBTEXT.date(b.date_week(), b.date_day()), line(h, "Town/InfoFrame/Date"));
 		Assert.DoesNotContain("Canvas/HomeStrage/", h.screen());
+
+		// the storage has 50 slots: with all of them filled, the 51st stack is refused
+		b.ibasset().set_items(1, b.ibasset().count_empty());
+		Assert.Equal(IBCONST.STRAGE_MAX, b.num_homestrage());
+		int held = b.num_item();
+		Game.press(h, "Z", "Z", "Z");               // 自宅, しまう, the first possession
+		Assert.Equal(V("home_storage_is_filled"), line(h, "ErrorDialogFrame/Text"));
+		Assert.Equal(held, b.num_item());
 	}
 
 	[Fact]

@@ -156,6 +156,7 @@ public class CIBAnimationManager : MonoBehaviour , IUITalkText_Notify {
 				ui.pushback_mainmessage( IBTEXT.item_broken( bitem.item_name(), false));
 
 				cam.unequip_shield();
+				cmds.RemoveAt( index);
 
 				se.play( IBSE.BROKEN, false, 1.0f);
 			}

@@ -16,9 +16,10 @@
  *   hv_y = its column / row), kept 2 cells inside its cell, so rooms are at
  *   least 4 cells apart and never touch the map edge. Cells of the middle
  *   grid rows may instead hold a node (isnode = 1): a 1x1 junction.
- *   Rooms are at least 5 high (the mountain's at least 3), and side paths
- *   meet them clear of the two rows at each corner, where the Tower walls in
- *   its extra gateways.
+ *   Rooms are at least 5 high (the mountain's at least 3) and 5 wide (a
+ *   path and a gateway on a Mine room's top wall leave room for its
+ *   minerals), and side paths meet them clear of the two rows at each
+ *   corner, where the Tower walls in its extra gateways.
  *   Rooms of the top and bottom grid rows are real rooms (at least 3x3):
  *   nothing lies above the top ones, below the bottom ones, left of the
  *   first column or right of the last, so the gateway searches of the
@@ -185,7 +186,7 @@ static void generate(layout *L)
                 R->height = rrange(L, 3, hmax < ah ? hmax : ah);
                 R->width = rrange(L, 2 * (R->height - 1) + 3, aw);
             } else {
-                R->width = rrange(L, aw / 2 > 3 ? aw / 2 : 3, aw);
+                R->width = rrange(L, aw / 2 > 5 ? aw / 2 : 5, aw);
                 R->height = rrange(L, ah / 2 > 5 ? ah / 2 : 5, ah);
             }
             R->x = rrange(L, x0, x1 - R->width + 1);

@@ -939,10 +939,10 @@ public class CIBBrave {
     asset.inclease_cash(-item.item_price() * count);
     if (item.item_bandable()) {
       int s = player.count_empty(item.item_id());
-      if (count < s) {
+      if (count <= s) {
         player.get_item(item.item_id(), count);
       } else {
-        player.get_item(item.item_id(), s);
+        if (s > 0) player.get_item(item.item_id(), s);
         asset.set_items(item.item_id(), count - s);
       }
     } else {

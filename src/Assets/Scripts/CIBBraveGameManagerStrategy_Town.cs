@@ -442,6 +442,7 @@ class CIBBraveGameManagerStrategy_Town : CIBBraveGameManagerStrategy, IUIUpDownB
     if (this.cmd.visible_state() == EVisibleState.Hide)
     {
       this.cmd.set_visible(true, false);
+      this.cmd.set_selected(this.cmdm.selected());
       show_explain();
     }
 

@@ -103,6 +103,7 @@ class CIBBraveGameManagerStrategy_Menu_Item_Command : CIBBraveGameManagerStrateg
 	public override void OnStrategyStart(System.Object param1, System.Object param2)
 	{
 		selected = (int)param1;
+		prevb = get_buttonsflag();
 		animmng.show_itemcommand(selected);
 	}
 	

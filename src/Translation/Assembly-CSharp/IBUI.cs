@@ -761,6 +761,7 @@ public class CIBUserInterface_Title : MonoBehaviour, IUIUpDownBox_Notify
 	private void apply_configkey(string configkey, CINIParser  ini)
 	{
 		EKeyInput_PadDir		paddir = keyconfig.get_paddir(configkey);
+		KeyInput.remove_config(configkey);
 		
 		if (paddir != EKeyInput_PadDir.None)
 		{

@@ -458,9 +458,9 @@ class CIBBraveGameManagerStrategy_Tavern : CIBBraveGameManagerStrategy , IUIUpDo
 					orderdlg.set_selected(true);
 
 					//	発注出来るかのコメント付ける
+					set_orderdlg_count(selectedabi,IBCONST.ORDERCOUNT_MIN);
 					refresh_orderdlg_comment();
 
-					set_orderdlg_count(selectedabi,IBCONST.ORDERCOUNT_MIN);
 					//	ステートかえる
 					state = get_orderdlgstate(state);
 				}

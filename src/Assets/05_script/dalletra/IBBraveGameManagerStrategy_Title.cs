@@ -91,6 +91,7 @@ class CIBBraveGameManagerStrategy_Title : CIBBraveGameManagerStrategy {
 
 				uititle.hide_error();
 			}
+			return ;
 		}
 		else
 		{

@@ -26,6 +26,8 @@ public class CIBAssets
     public void init(int capital = 0)
     {
         cash = capital;
+        items.Clear();
+        itimes.Clear();
 
         for (int i = 0; i < IBCONST.STRAGE_MAX; i++)
         {
