@@ -145,6 +145,7 @@ public class TownTests
 		int held = b.num_item();
 		Game.press(h, "Z", "Z", "Z");               // 自宅, しまう, the first possession
 		Assert.Equal(V("home_storage_is_filled"), line(h, "ErrorDialogFrame/Text"));
+		Assert.Equal("5/5", line(h, "ItemListR/Item/TextTimes"));
 		Assert.Equal(held, b.num_item());
 	}
 
