@@ -57,15 +57,17 @@ public class CIBDungeonStructure {
         {
             inner = gate;
         }
-
-        outer = gate;
+        else
+        {
+            outer = gate;
+        }
     }
     public void set_exgate(CIBDungeonGate gate) {
         if (gate.is_innergate()) {
             einner = gate;
+        } else {
+            eouter = gate;
         }
-
-        eouter = gate;
     }
 
     /// モンスターの出現数を設定する
@@ -407,6 +409,8 @@ public class CIBDungeonStructure {
             m.pop_data(out eoutexist, ref p);
         }
         
+        inner = null;
+        outer = null;
         if (inexist) {
             inner = new CIBDungeonGate(this, m.pop_child(ref cp));
         }

@@ -308,4 +308,48 @@ public class DungeonTests
 		Assert.Equal(x + dx * n, p.x());
 		Assert.Equal(y + dy * n, p.y());
 	}
+
+	[Fact]
+	public void an_enemy_in_a_corridor_takes_one_way_at_a_crossing_and_a_cornered_runaway_acts()
+	{
+		Game.start();
+		CDungeonLayer l = GeneratorTests.floor(GeneratorTests.structure());
+		CIBCharacter enemy = new CIBCharacter();
+		enemy.set_pos(15, 4);
+		CIBAICharacterAI_Neutral ai = new CIBAICharacterAI_Neutral();
+		EAICHARACTER_ACT act;
+		EDirFlag d;
+		ai.act(out act, out d, l, enemy);
+		ai.act(out act, out d, l, enemy); // on from the way it came
+		Assert.Equal(1, IB.get_flagnum(d));
+		Assert.Equal(d, l.get_movabledir(15, 4, 7) & d);
+
+		CIBCharacter hero = new CIBCharacter();
+		hero.set_pos(6, 4);
+		enemy.set_pos(12, 4);
+		CIBAICharacterAI_Runaway runaway = new CIBAICharacterAI_Runaway();
+		runaway.set_recognized(true);
+		runaway.act(out act, out d, l, enemy, hero);
+		Assert.Equal(EAICHARACTER_ACT.MOVE, act);
+	}
+
+	[Fact]
+	public void placing_what_is_no_object_is_refused_with_a_message()
+	{
+		CIBHost h = enter(0);
+		CIBPlayerCharacter p = h.ibbrave.char_player();
+		int weapon = first_item(i => i.is_type_weapon());
+		p.get_item(weapon, 1);
+		int slot = 0;
+		while (p.item_id(slot) != weapon) slot++;
+		h.ibbrave.place_item(slot);
+		// the dungeon strategy hands the message on to the animation, as after the menu's place command
+		System.Reflection.BindingFlags f = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+		object strategy = ((System.Collections.IList)typeof(CIBBraveGameManagerStrategyManager).GetField("strategy", f).GetValue(h.sm))[1];
+		typeof(CIBBraveGameManagerStrategy).GetMethod("process_message", f).Invoke(strategy, null);
+		played(h);
+		h.settle();
+		Assert.Contains(IBTEXT.PLAYER_PLACEOBJECT_FAILED, h.screen());
+		Assert.Equal(1, p.count_item(weapon));
+	}
 }

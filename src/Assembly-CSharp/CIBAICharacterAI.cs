@@ -90,7 +90,7 @@ abstract class CIBAICharacterAI
 		EDirFlag notrevesedirflag = IB.get_dirflag_not(revesedirflag);
 
 
-		return (valid & notrevesedirflag);
+		return get_dirflag_rand(valid & notrevesedirflag);
 
 	}
 

@@ -30,6 +30,9 @@ class CIBAICharacterAI_Runaway  : CIBAICharacterAI
 
 		room = dungeonstructure.where_room(character.x(), character.y());
 
+		if(null == room)
+			return;
+
 		
 		for(int i=0; i<room.num_path(); i++)
 		{

@@ -72,7 +72,7 @@ public class CIBPlayerCharacter : CIBCharacter
 		{
 				CIBItemData item = idm.item (item_id);
 				if (item == null)
-						return is_full ();
+						return !is_full ();
 
 				if (!item.item_bandable ())
 						return !is_full ();

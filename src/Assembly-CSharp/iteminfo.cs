@@ -18,7 +18,7 @@ public class iteminfo : IComparable{
 		{
 				iteminfo obj_info = (iteminfo)obj;
 				if (this.id == -1)
-						return 1;
+						return (obj_info.id == -1) ? 0 : 1;
 				else if (obj_info.id == -1)
 						return -1;
 

@@ -14,6 +14,7 @@ public class CDungeonManager
 
     private void init_gene(string csvtext_dungeonstructure, string csvtext_dungeon)
     {
+        genes.Clear();
         IIBDangeonGenerator gene = new CIBDangeonGenerator_Mine();
         genes.Add(gene);
         gene = new CIBDangeonGenerator_Forest();
@@ -95,7 +96,7 @@ public class CDungeonManager
     {
         var exitlayerresult = new List<SIBDangeonGenerator_DropItemManager_exitlayerresult>();
         genes[index].get_exitlayer(ref exitlayerresult);
-        dgns[index].init(index, genes[index], exitlayerresult, mdm, odm, idm, false);
+        dgns[index].init(index, genes[index], exitlayerresult, mdm, odm, idm, true);
     }
     public CDungeon dungeon(int index)
     {

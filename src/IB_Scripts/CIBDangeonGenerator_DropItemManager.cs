@@ -104,7 +104,7 @@ class CIBDangeonGenerator_DropItemManager
         SIBDangeonGenerator_DropItemManager_exitlayerresult add;
         int layer;
         int counter = 0;
-        for (int i = 0; i < trytimes; i++)
+        for (int i = 0; i < trytimes && counter < count; i++)
         {
             layer = IBRAND.rand(dropitemdata.layer_min, dropitemdata.layer_max, 1);
             if (is_existlayer(ref dest, layer, dropitemdata.item_id)) { continue; }

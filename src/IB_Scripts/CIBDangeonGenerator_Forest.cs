@@ -255,10 +255,9 @@ public class CIBDangeonGenerator_Forest : IIBDangeonGenerator
         while (true)
         {
             get_stairs_pos(out ix, out iy, out irid,2);
-            if (ix == -1) { continue; }
-            get_stairs_pos(out ox, out oy, out orid, 0);
-            if (ox == -1) { continue; }
-            break;
+            if (ix != -1) { get_stairs_pos(out ox, out oy, out orid, 0); }
+            if (ix != -1 && ox != -1) { break; }
+            gene = CRLDGeneratorDll.generate_dungeons(dungeon_id(), IBRAND.rand(0, 65535))[layer];
         }
 
         return get_structute(els, layer, st.charnum);

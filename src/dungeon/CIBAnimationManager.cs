@@ -728,10 +728,10 @@ public class CIBAnimationManager : MonoBehaviour , IUITalkText_Notify {
 
 	void OnPlaceObject( int command_index){
 		CIBObjectItemData itemdata=(CIBObjectItemData)cmds[command_index].param1;
-		CIBObjectData objdata=IBData.obj.objectdata( itemdata.object_id());
+		CIBObjectData objdata=(itemdata == null) ? null : IBData.obj.objectdata( itemdata.object_id());
 		bool isbroken=(bool)cmds[command_index].param2;
 
-		ui.pushback_mainmessage(IBTEXT.player_placeobject(objdata.obj_name(), isbroken));
+		ui.pushback_mainmessage(IBTEXT.player_placeobject((objdata == null) ? null : objdata.obj_name(), isbroken));
 
 		cmds.RemoveAt( command_index);
 

@@ -980,7 +980,7 @@ public class CCharacterAnimManager
 		{
 			if (chars.ContainsKey(id) == false)
 			{
-				return;
+				continue;
 			}
 			chars[id].set_visible(visible);
 		}

@@ -453,7 +453,7 @@ public class CIBBrave {
   }
 
   public void place_item(int index) {
-    CIBObjectItemData item = (CIBObjectItemData)idm.item(player.item_id(index));
+    CIBObjectItemData item = idm.item(player.item_id(index)) as CIBObjectItemData;
     if (ableto_place_item(index) == false) {
       msgs.Add(new SMsgData(EIBMessage.PLAYER_PLACEOBJECT, item, false, null));
       return;

@@ -82,8 +82,8 @@ public class CIBDungeonRoom {
 
 		mnrid	= id;
 		inx		= IBRAND.rand( 0, apabl - num );
-		for( i = inx; i < this.width; ++i ) {
-			if( this.appendable_mineral( i ) )	mnrs.Add( i + x );
+		for( i = 0; i < this.width && mnrs.Count < num; ++i ) {
+			if( this.appendable_mineral( i ) && inx-- <= 0 )	mnrs.Add( i + x );
 		}
 	}
 	public Int32 appendable_mineral_count() {

@@ -281,9 +281,8 @@ public class CDungeonLayer {
 		int xy = get_index(x, y);
 
 		mapid[xy] = mapblockid;	//ブロックを変える
+		flg[xy] = (byte)(flg[xy] & FLG_VISITED);
 		set_objectblock(x, y, EIBObjectID.None, 0, true);		//オブジェクトは削除する
-
-		flg[xy] = 0x00;
 
 		if(block.is_mineral() && !ignore_mineral_reserved)	{
 			int mineral_resv = get_mineral_reserved(mapblockid);
