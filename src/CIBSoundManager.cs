@@ -48,6 +48,7 @@ public class CIBSoundManager {
             return;
         }
         audios[playing].Stop();        
+        playing = -1;
     }
 
     //ワンショット再生

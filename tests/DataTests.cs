@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using csv;
 using csvdictionary;
 using Xunit;
@@ -7,16 +8,22 @@ using Xunit;
 public class DataTests
 {
 	[Fact]
-	public void csv_reader_keeps_quoted_commas_and_drops_an_unterminated_last_row()
+	public void csv_reader_keeps_quoted_commas_an_unterminated_last_row_and_dot_decimals_in_any_culture()
 	{
 		CCSVReader csv = new CCSVReader();
-		csv.load_csv("1,\"a,b\",x\r\n2,,7\nlost,row");
-		Assert.Equal(2, csv.num_row());
+		csv.load_csv("1,\"a,b\",x\r\n2,,7,0.5\nlast,row");
+		Assert.Equal(3, csv.num_row());
 		Assert.Equal("a,b", csv.cell(1, 0));
 		Assert.Equal(7, csv.si_cell(2, 1));
 		Assert.Equal(-1, csv.si_cell(1, 1));
 		Assert.Equal(-1, csv.si_cell(5, 1));
+		Assert.Equal("row", csv.cell(1, 2));
 		Assert.Equal("", csv.s_cell(0, 9));
+
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		try { Assert.Equal(0.5f, csv.sf_cell(3, 1)); }
+		finally { CultureInfo.CurrentCulture = culture; }
 	}
 
 	[Fact]
@@ -26,7 +33,8 @@ public class DataTests
 		Assert.Equal("はじめる", CCSVDictionary.value("title_start"));
 		Assert.Equal("一行目" + Environment.NewLine + "二行目", CCSVDictionary.value("msg"));
 		Assert.Equal("?", CCSVDictionary.value("nothing"));
-		Assert.Throws<ArgumentException>(() => CCSVDictionary.init("a,1\na,2\n"));
+		CCSVDictionary.init("a,1\n\na,2\n\n");
+		Assert.Equal("2", CCSVDictionary.value("a"));
 	}
 
 	[Fact]

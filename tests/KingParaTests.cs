@@ -119,6 +119,7 @@ public class KingParaTests
 		CIBHost h = new_game_in_town();
 		CIBBrave b = h.ibbrave;
 		enter_para(h);
+		Assert.Equal(CCSVDictionary.value("para_name"), IBTEXT.subcontractor_name(IBPARTNER.para));
 
 		// 買う: 1個目の品を1個
 		CIBItemData item = para_item(1, false);

@@ -42,6 +42,18 @@ public class TownTests
 	}
 
 	[Fact]
+	public void the_town_music_stopped_and_asked_for_again_plays_again()
+	{
+		CIBHost h = Game.town();
+		AudioSource day = GameObject.Find("Sounds").transform.FindChild("BGM").FindChild("TownDay").GetComponent<AudioSource>();
+		Assert.Equal(IBBGM.TOWNDAY, h.sm.bgm.id_playing());
+		h.sm.bgm.stop();
+		Assert.Equal(-1, h.sm.bgm.id_playing());
+		h.sm.bgm.play(IBBGM.TOWNDAY, true);
+		Assert.True(day.isPlaying);
+	}
+
+	[Fact]
 	public void town_commands_explain_themselves_and_a_day_off_lists_the_deadlines_and_deliveries()
 	{
 		CIBHost h = Game.town();

@@ -19,7 +19,7 @@ public static class CCSVDictionary {
         dic.Clear( );
         for( int ii = 0 ; ii < csv.num_row( ) ; ii ++ ) {
             String key  = csv.s_cell( 1, ii ).Replace( "\\n", Environment.NewLine );
-            dic.Add( csv.s_cell( 0, ii ), key );
+            dic[csv.s_cell( 0, ii )] = key;
         }
         errorret    = error_return;
     }

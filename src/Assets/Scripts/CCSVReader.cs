@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace csv {
 public class CCSVReader {
@@ -17,6 +18,7 @@ public class CCSVReader {
 
         content = content.Replace( "\r\n", "\n" );
         content = content.Replace( "\r", "\n" );
+        if( content.Length > 0 && content.EndsWith( "\n" ) == false ) content += "\n";
 
         int     prevpos = 0;
         bool    instr   = false;
@@ -28,7 +30,7 @@ public class CCSVReader {
             if( content[ii] == ',' || content[ii] == '\n' ) {
                 String  val = content.Substring( prevpos, ii - prevpos );
                 if( val.StartsWith( "\"" ) && val.EndsWith( "\"" ) ) {
-                    val = val.Substring( 1, val.Length - 2 );
+                    val = val.Substring( 1, val.Length - 2 ).Replace( "\"\"", "\"" );
                 }
                 added.Add( val );
                 if( content[ii] == '\n' ) {
@@ -72,7 +74,7 @@ public class CCSVReader {
     }
 
     public float sf_cell( int col, int row, float val_error = 0 ) {
-        bool    ret     = float.TryParse( s_cell( col, row ), out float parsed );
+        bool    ret     = float.TryParse( s_cell( col, row ), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out float parsed );
         if( ret == true ) return parsed;
         else              return val_error;
     }

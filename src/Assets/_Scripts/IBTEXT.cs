@@ -297,6 +297,7 @@ public static class IBTEXT //テキスト情報
         BISHOP_NAME =           csvdictionary.CCSVDictionary.value("bishop_name");
         ACADEMICIAN_NAME =      csvdictionary.CCSVDictionary.value("academician_name");
         BLACKSMITH_NAME =       csvdictionary.CCSVDictionary.value("blacksmith_name");
+        PARA_NAME =             csvdictionary.CCSVDictionary.value("para_name");
 
         MINISTER_SHORT_NAME =         csvdictionary.CCSVDictionary.value("minister_short_name");
         GENERAL_SHORT_NAME =          csvdictionary.CCSVDictionary.value("general_short_name");

@@ -12,7 +12,7 @@ public static class IBDEBUG {
         foreach (var val in vals) {
             message += val + ",";
         }
-        message = message.Substring(0, message.Length - 1);
+        if (vals.Length > 0) message = message.Substring(0, message.Length - 1);
         Debug.Log(message);
     }
 }
