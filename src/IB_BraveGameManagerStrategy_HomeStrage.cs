@@ -1022,7 +1022,7 @@ class CIBBraveGameManagerStrategy_HomeStrage : CIBBraveGameManagerStrategy, IUIU
             newdaydlg_list.show_list ( 0 );
             newdaydlg_list.set_selected ( 0 );
           } else if ( newdaydlg_list.selected_index ()
-            == newdaydlg_list.itemnum - 1 ) {
+            == newdaydlg_list.show_index () + newdaydlg_list.itemnum - 1 ) {
             newdaydlg_list.set_selected ( newdaydlg_list.selected_index () + 1 );
             newdaydlg_list.show_list ( newdaydlg_list.show_index () + 1 );
           } else {
@@ -1150,6 +1150,7 @@ class CIBBraveGameManagerStrategy_HomeStrage : CIBBraveGameManagerStrategy, IUIU
         refresh_item_storage(ilistC, 0);
         ilistC.set_selected(1);
         exp.set_text(get_explain_item_text(ilistC, false));
+        set_visible_ilistc_caret(true);
       }
       else if (state == STATE.dispose_posses)
       {

@@ -200,6 +200,24 @@ public class DungeonTests
 	}
 
 	[Fact]
+	public void ok_pressed_again_while_the_item_commands_close_after_a_dump_dumps_nothing_more()
+	{
+		CIBHost h = enter(0);
+		CIBPlayerCharacter p = h.ibbrave.char_player();
+		int shield = first_item(i => i.is_type_shield());
+		p.get_item(shield, 1);
+		p.get_item(shield, 1);
+		Game.press(h, "LeftAlt", "Z");
+		h.settle();
+		Game.press(h, "Z", "DownArrow");           // the first shield's commands: "dump"
+		h.frame(KeyCode.Z);
+		h.frame();
+		h.frame(KeyCode.Z);                        // again, while the commands close
+		h.settle();
+		Assert.Equal(1, p.count_item(shield));
+	}
+
+	[Fact]
 	public void the_map_command_switches_the_minimap()
 	{
 		CIBHost h = enter(0);

@@ -196,4 +196,47 @@ public class KingParaTests
 		for (int i = 0; i < b.num_homestrage(); i++) Assert.False(b.itemid_homestrage(i) != -1 && b.itemtimes_homestrage(i) == 0);
 		Assert.Equal(1, b.ibasset().count_item(item.item_id()));
 	}
+
+	// The talk text as the castle, the shops and the devil drive it: typed out page by page, OK skips the typing or turns the page.
+	static CUITalkText talk(int lines, string text)
+	{
+		CUITalkText t = new UnityEngine.GameObject("Talk").GetComponent<CUITalkText>();
+		t.init(0.06125f, lines);
+		t.talk(text);
+		return t;
+	}
+
+	static void type_out(CUITalkText t)
+	{
+		for (int i = 0; i < 600 && t.state() == EUITalkText_State.Talking; i++)
+		{
+			UnityEngine.Time.advance(CIBHost.FRAME);
+			t.OnUpdate();
+		}
+	}
+
+	[Fact]
+	public void a_talk_falls_silent_on_its_last_page_typed_out_or_skipped_even_an_empty_one()
+	{
+		string nl = System.Environment.NewLine;
+		string four = "1" + nl + "2" + nl + "3" + nl + "4";   // two pages of three lines
+		CUITalkText t = talk(3, four);
+		type_out(t);
+		Assert.Equal(EUITalkText_State.WaitForContinue, t.state());
+		t.talk_continue();
+		type_out(t);
+		Assert.Equal(EUITalkText_State.Silent, t.state());
+
+		t.talk(four);
+		type_out(t);
+		t.talk_continue();
+		t.talk_all();
+		Assert.Equal(EUITalkText_State.Silent, t.state());
+
+		t = talk(1, "1" + nl);                     // one line a page: the second page is empty
+		type_out(t);
+		t.talk_continue();
+		type_out(t);
+		Assert.Equal(EUITalkText_State.Silent, t.state());
+	}
 }

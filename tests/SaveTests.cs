@@ -157,4 +157,19 @@ public class SaveTests : IClassFixture<SaveTests.SavedGame>
 			Assert.True(h.sm.uititle.is_mode_savedata());
 		}
 	}
+
+	[Fact]
+	public void cancel_while_the_error_dialog_opens_leaves_no_hidden_dialog_holding_the_keys()
+	{
+		string dir = newdir();
+		File.WriteAllText(dir + "/save/garbage.ibs", "garbage");
+		CIBHost h = title_savelist(dir);
+		h.frame(UnityEngine.KeyCode.Z);            // the error dialog begins to open
+		h.frame();
+		h.frame(UnityEngine.KeyCode.LeftCommand);  // back to the start list at once
+		h.settle();
+		Assert.False(h.sm.uititle.is_mode_errordlg());
+		h.press("DownArrow");
+		Assert.Contains("> Canvas/Title/GameStartFrame/Item/Text: " + csvdictionary.CCSVDictionary.value("title_start_load"), h.screen());
+	}
 }

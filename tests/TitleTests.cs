@@ -131,18 +131,23 @@ public class TitleTests
 		Assert.Equal(EKeyInput_PadDir.JoystickDown, keyconfig.get_paddir("DOWN"));
 	}
 
-	// Behind the licence: Start shows the résumés; left from the first wraps to the last.
+	// Behind the licence: Start hides the start list and shows the résumés; left from the first wraps to the last, cancel goes back.
 	[Fact]
-	public void resume_choice_wraps_round()
+	public void resume_choice_wraps_round_and_cancel_goes_back_to_the_start_list()
 	{
 		CIBHost h = Game.start();
 		CUIIBResumeDialog resumedlg = h.sm.uititle.transform.FindChild("ResumeDialog").GetComponent<CUIIBResumeDialog>();
 		resumedlg.show();
+		h.sm.uititle.transform.FindChild("GameStartFrame").GetComponent<CUIIconList>().set_visible(false);
 		h.settle();
 		Assert.Contains("ResumeDialog/Name: " + IBData.resume.resume(0).name(), h.screen());
 
 		resumedlg.select_left();
 		Assert.Equal(IBData.resume.num_resume(), h.sm.uititle.selected_resume().no);
 		Assert.Contains("ResumeDialog/Name: " + IBData.resume.resume(IBData.resume.num_resume() - 1).name(), h.screen());
+
+		h.press("LeftCommand");
+		Assert.False(h.sm.uititle.is_mode_resume());
+		Assert.True(h.sm.uititle.is_mode_gamestart());
 	}
 }

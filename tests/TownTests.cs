@@ -206,4 +206,16 @@ public class TownTests
 		Assert.Equal(o.adate_deliver() + 1, b.adate());
 		Assert.Equal(o.count(), b.itemtimes_all(item));
 	}
+
+	[Fact]
+	public void the_cursor_in_a_long_delivery_list_scrolls_it_down_to_the_last_row()
+	{
+		CIBHost h = Game.town();
+		CIBBrave b = h.ibbrave;
+		int item = para_item();
+		for (int n = 1; n <= 12; n++) b.ibpartners().pushback(IBPARTNER.para, item, n, b.adate() + 1);   // twelve deliveries tomorrow, ten rows
+		Game.press(h, "UpArrow", "Z", "Z");        // 休む: the deadlines, then the deliveries
+		for (int i = 0; i < 11; i++) h.press("DownArrow");
+		Assert.Contains("> Canvas/Town/MessageDialogFrame/MissionList/Item/Content: " + IBTEXT.subcontractor_delivered(IBData.item.item(item).item_name(), 12), h.screen());
+	}
 }

@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 // The town screens' frames (issue 6): the order dialog's count and the page frame's paging, through the shops.
@@ -80,5 +82,31 @@ public class UITownTests
 		}
 		Assert.Equal("1/" + pages, seen[pages - 1]);
 		if (pages > 1) Assert.Equal("2/" + pages, seen[0]);
+	}
+
+	[Fact]
+	public void a_scroll_list_shows_its_rows_icon_colour_and_font_with_or_without_a_scroll_bar()
+	{
+		foreach (string bar in new[] { "ScrollBar", "" })
+		{
+			CUIIconListScroll list = new GameObject("List").GetComponent<CUIIconListScroll>();
+			list.itemgoname = "Item";
+			list.scrollbargoname = bar;
+			list.init(null);
+			Sprite icon = new Sprite();
+			Font font = new Font();
+			int row = list.pushback_item(icon, "sword");
+			list.set_color(row, new Color(1, 0, 0));
+			list.set_font(row, font);
+			list.show_list(0);
+
+			Transform item = list.transform.FindChild("Item");
+			Assert.Same(icon, item.FindChild("Icon").GetComponent<Image>().sprite);
+			Assert.Equal(1f, item.FindChild("Icon").GetComponent<Image>().color.a);
+			Text text = item.FindChild("Text").GetComponent<Text>();
+			Assert.Equal("sword", text.text);
+			Assert.Equal(0f, text.color.g);
+			Assert.Same(font, text.font);
+		}
 	}
 }

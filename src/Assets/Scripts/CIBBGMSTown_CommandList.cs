@@ -29,6 +29,7 @@ class CIBBGMSTown_CommandList
     this.names.Clear();
     this.exps.Clear();
     this.cmds.Clear();
+    this.enbl.Clear();
   }
 
   public void pushback(int command, string name, string explain, bool enabled = true)

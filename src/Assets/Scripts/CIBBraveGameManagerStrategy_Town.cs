@@ -257,7 +257,7 @@ class CIBBraveGameManagerStrategy_Town : CIBBraveGameManagerStrategy, IUIUpDownB
           this.newdaydlg_list.show_list(0);
           this.newdaydlg_list.set_selected(0);
         }
-        else if (this.newdaydlg_list.selected_index() == this.newdaydlg_list.itemnum - 1)
+        else if (this.newdaydlg_list.selected_index() == this.newdaydlg_list.show_index() + this.newdaydlg_list.itemnum - 1)
         {
           // 画面上のリストの一番最後に表示されているときに下ボタン押されたら、次の表示と次の位置へ。
           this.newdaydlg_list.set_selected(this.newdaydlg_list.selected_index()+1);

@@ -36,7 +36,7 @@ class CIBBraveGameManagerStrategy_Menu_Item_Command : CIBBraveGameManagerStrateg
 
 		animmng.OnUpdate();
 		if(animmng.itemcommand_visiblestate() == EVisibleState.PreparingHide){
-
+			return;
 		} else if(animmng.itemcommand_visiblestate() == EVisibleState.PreparingVisible){
 
 		} else if(animmng.itemcommand_visiblestate() == EVisibleState.Visible){

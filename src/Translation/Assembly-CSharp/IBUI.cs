@@ -703,7 +703,7 @@ public class CIBUserInterface_Title : MonoBehaviour, IUIUpDownBox_Notify
 	public void cancel()
 	{
 		var			list = get_enablelist();
-		if (list == null) return;
+		if (list == null && !is_mode_resume()) return;
 		
 		if (is_transition()) return;
 		

@@ -45,7 +45,7 @@ public class CUISimpleText : MonoBehaviour , IUIUpDownBox_Notify  {
 		}
 
 		//gotextを取得
-		gotext = gameObject.transform.FindChild("Text").gameObject;
+		gotext = gameObject.transform.FindChild(textgoname).gameObject;
 
 		//maintextを取得
 		maintext = gotext.GetComponent<UnityEngine.UI.Text> ();

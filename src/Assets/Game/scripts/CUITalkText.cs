@@ -204,10 +204,10 @@ public class CUITalkText : MonoBehaviour , IUIUpDownBox_Notify {
 		pos = calc_pos;
 
 		//文を取得
-		string str = si.SubstringByTextElements(0 , pos);
+		string str = pos == 0 ? string.Empty : si.SubstringByTextElements(0 , pos);
 
 		//次に出す文字を取得
-		string last_strelem = si.SubstringByTextElements(pos - 1 , 1);
+		string last_strelem = pos == 0 ? string.Empty : si.SubstringByTextElements(pos - 1 , 1);
 
 		//配列の状態では、停止時点で、末尾に改行が足りない可能性があるので、足りない改行を補う
 		//これがないと最後に改行があったと仮定した場合に上方向への文字数オーバーを検知できない
@@ -236,7 +236,6 @@ public class CUITalkText : MonoBehaviour , IUIUpDownBox_Notify {
 				gonext.SetActive(true);
 			}else{
 				gonext.SetActive(false);
-				talkindex = 0;
 			}
 
 
@@ -264,10 +263,10 @@ public class CUITalkText : MonoBehaviour , IUIUpDownBox_Notify {
 		}
 		
 		//gotextを取得
-		gotext = gameObject.transform.FindChild("Text").gameObject;
+		gotext = gameObject.transform.FindChild(textgoname).gameObject;
 
 		//gonextを取得		
-		gonext = gameObject.transform.FindChild("Next").gameObject;
+		gonext = gameObject.transform.FindChild(nextgoname).gameObject;
 		
 		//maintextを取得
 		maintext = gotext.GetComponent<UnityEngine.UI.Text> ();
@@ -362,8 +361,6 @@ public class CUITalkText : MonoBehaviour , IUIUpDownBox_Notify {
 
 			//最後まで表示
 			maintext.text = contents [talkindex];
-
-			talkindex = 0;
 		}
 
 		//全て表示しているのでインデックスの存在する必要はない

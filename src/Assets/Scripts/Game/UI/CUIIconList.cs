@@ -251,6 +251,8 @@ public class CUIIconList : MonoBehaviour
 	
 	public void hide()
 	{
+		state = 0;
+		vstate = EVisibleState.Hide;
 		gameObject.SetActive( false );
 	  	set_visible_items( false );
 	}

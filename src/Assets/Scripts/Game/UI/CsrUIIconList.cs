@@ -19,6 +19,7 @@ public class CUIIconListScroll_Item
 		texts.Clear();
 		colors.Clear();
 		fonts.Clear();
+		keys.Clear();
 		subitems.Clear();
 		subitemcolors.Clear();
 		subitemfonts.Clear();
@@ -207,6 +208,7 @@ public class CUIIconListScroll : MonoBehaviour, IUIUpDownBox_Notify
 	
 	public int itemnum = 10;
 	Color trs = new Color( 1.0f, 1.0f, 1.0f, 0.0f );
+	Color vsbl = new Color( 1.0f, 1.0f, 1.0f, 1.0f );
 
 	Color txtdefaultcolor;
 	Font txtdefaultfont;
@@ -311,7 +313,7 @@ public class CUIIconListScroll : MonoBehaviour, IUIUpDownBox_Notify
 	public int pushback_item( Sprite itemicon, string itemname )
 	{
 		allitems.push_back( itemicon, itemname, txtdefaultcolor, txtdefaultfont );
-		sbar.init( allitems.num_item() , itemnum );
+		if ( sbar != null ) sbar.init( allitems.num_item() , itemnum );
 		return allitems.num_item() - 1;
 	}
 	
@@ -414,6 +416,7 @@ public class CUIIconListScroll : MonoBehaviour, IUIUpDownBox_Notify
 			{
 				items_text[i].text = string.Empty;
 				items_image[i].sprite = null;
+				items_image[i].color = trs;
 				for ( int j = 0 ; j < allitems.num_key() ; j++ )
 				{
 					string key = allitems.key(j);
@@ -425,7 +428,10 @@ public class CUIIconListScroll : MonoBehaviour, IUIUpDownBox_Notify
 			else
 			{
 				items_text[i].text = allitems.text( index );
-				items_image[i].sprite = null;
+				items_text[i].color = allitems.color( index );
+				items_text[i].font = allitems.font( index );
+				items_image[i].sprite = allitems.sprite( index );
+				items_image[i].color = allitems.sprite( index ) == null ? trs : vsbl;
 
 				for ( int j = 0 ; j < allitems.num_key() ; j++ )
 				{
@@ -438,7 +444,7 @@ public class CUIIconListScroll : MonoBehaviour, IUIUpDownBox_Notify
 				}
 			}
 		}
-		sbar.set_pos( show_index );
+		if ( sbar != null ) sbar.set_pos( show_index );
 		set_selected( selected_index() );
 	}
 	

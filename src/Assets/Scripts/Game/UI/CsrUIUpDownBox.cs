@@ -44,6 +44,7 @@ public class CUIUpDownBox
 		{
 			go.SetActive( flag );
 			vstate = get_vstate( flag );
+			state = 0;
 			
 			if ( flag )
 			{
