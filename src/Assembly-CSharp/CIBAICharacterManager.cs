@@ -200,15 +200,15 @@ public class CIBAICharacterManager {
 										buf--;
 										charactercount [character.id ()] = buf;
 
-										res = create_rand (layer, character, player);
-										if (res == -1)
-												continue;
-										characterid_list.Add (res);
-
 										if (charactercount [character.id ()] == 0) {
 												charactercount.Remove (character.id ());
 												characters [characters.IndexOf (character)] = null;
 										}
+
+										res = create_rand (layer, character, player);
+										if (res == -1)
+												continue;
+										characterid_list.Add (res);
 								}
 						} else {
 								res = create_rand (layer, character, player);
