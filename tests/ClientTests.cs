@@ -60,7 +60,7 @@ public class ClientTests
 		Assert.Equal(1, cm.msg_num_delayed(IBCLIENT.MINISTER));
 
 		// 町で依頼主を訪ねると、納期切れを一度だけ知らせる
-		h.sm.set_strategy(9, TownCommandID.MINISTER, null);
+		h.sm.set_strategy(IBGMState.CLIENT, TownCommandID.MINISTER, null);
 		h.settle();
 		Assert.Contains(IBTEXT.ui_client_dialog_miss_deadline(1), h.screen());
 		Assert.False(cm.msg_is_delayed(IBCLIENT.MINISTER));

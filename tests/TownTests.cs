@@ -198,7 +198,7 @@ public class TownTests
 		CIBPartnerOrder o = b.ibpartners().order(0);
 		h.press("UpArrow");
 		while (b.adate() + 1 < o.adate_deliver()) Game.press(h, "Z", "Z");   // days off in town
-		h.sm.set_strategy(7, 1, null);             // as the dungeon does when HP reaches 0
+		h.sm.set_strategy(IBGMState.HOME, 1, null);            // as the dungeon does when HP reaches 0
 		h.settle();
 		Game.press(h, "Z", "Z");                        // that day's deadlines and deliveries
 		Assert.Equal(V("home_message_hangover"), line(h, "ErrorDialogFrame/Text"));

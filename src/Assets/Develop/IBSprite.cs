@@ -49,16 +49,16 @@ public static class IBSPRITE {
 		////////////////////////////////////
 
 		if( is_player ){
-			if( 2 == act ){ return dir*14+4; }
-			if( 3 == act ){ return dir*14+4+3; }
-			if( 4 == act ){ return dir*14+4+3+1; }	// 予備.
-			return dir*14;
+			if( CHARACTERANIM.ATTACK == act ){ return dir*CHARACTERANIM.COUNT_ONEDIR_IMAGE_PLAYER+4; }
+			if( CHARACTERANIM.DAMAGE == act ){ return dir*CHARACTERANIM.COUNT_ONEDIR_IMAGE_PLAYER+4+3; }
+			if( CHARACTERANIM.USEITEM == act ){ return dir*CHARACTERANIM.COUNT_ONEDIR_IMAGE_PLAYER+4+3+1; }	// 予備.
+			return dir*CHARACTERANIM.COUNT_ONEDIR_IMAGE_PLAYER;
 		}
 
-		if( 2 == act ){ return dir*8+4; }
-		if( 3 == act ){ return dir*8+4+3; }
-		if( 4 == act ){ return -1; }					// ない.
-		return dir*8;
+		if( CHARACTERANIM.ATTACK == act ){ return dir*CHARACTERANIM.COUNT_ONEDIR_IMAGE+4; }
+		if( CHARACTERANIM.DAMAGE == act ){ return dir*CHARACTERANIM.COUNT_ONEDIR_IMAGE+4+3; }
+		if( CHARACTERANIM.USEITEM == act ){ return -1; }					// ない.
+		return dir*CHARACTERANIM.COUNT_ONEDIR_IMAGE;
 	}
 
 	public static Sprite get_charimg( string charname, int dir, int act, bool is_player, int index ){

@@ -38,7 +38,7 @@ public class CIBBrave {
   }
 
   void pushback_charactermanagermessage() {
-    CIBItemData igetedsword = null;
+    CIBItemData shield = null;
     for (int n = 0; n < charm.num_characterlist(); ++n) {
       CIBAICharacter i = charm.character(n);
       if (i == null) continue;
@@ -47,14 +47,14 @@ public class CIBBrave {
       if (i.message() == EIBMessage.INIT_CHARPOS || i.message() == EIBMessage.HIDE_CHAR) continue;
       if (i.message() == EIBMessage.CHARACTER_ATTACK && 0 < (int)i.param2()) {
         int attacked = player.be_atacked(i.AP());
-        igetedsword = idm.item(player.equipped_shield());
-        int usedsword = player.use_equiped_shield();
+        shield = idm.item(player.equipped_shield());
+        player.use_equiped_shield();
         msgs.Add(  new SMsgData(EIBMessage.PLAYER_DAMAGE, i.param1(), attacked, i.param3())  );
         if (player.HP() <= 0) {
           charm.delete_all();
         }
-        if (igetedsword != null && player.equipped_shield() == -1) {
-          msgs.Add(  new SMsgData(EIBMessage.ITEM_BROKEN, igetedsword, null, null)  );
+        if (shield != null && player.equipped_shield() == -1) {
+          msgs.Add(  new SMsgData(EIBMessage.ITEM_BROKEN, shield, null, null)  );
         }
       }
       msgs.Add(new SMsgData(i.message(), i.param1(), i.param2(), i.param3()));
@@ -288,7 +288,7 @@ public class CIBBrave {
 
   //向いている方向側を攻撃する。ここで装備の1Hitを消費する
   public void attack() {
-    CIBItemData igetedsword = null;
+    CIBItemData item = null;
     int attacked;
     int usedsword = -1;
     bool msg_attack = true;
@@ -346,35 +346,35 @@ public class CIBBrave {
     } else if (m != null) {
       if (m.is_mineral() && player.is_mineable()) {
         if (m.block_type() == EBlockType.Coal) {
-          igetedsword = idm.item(102);
+          item = idm.item((int)EItemID.Coal);
         } else if (m.block_type() == EBlockType.Iron) {
-          igetedsword = idm.item(103);
+          item = idm.item((int)EItemID.Iron);
         } else if (m.block_type() == EBlockType.Gold) {
-          igetedsword = idm.item(104);
+          item = idm.item((int)EItemID.Gold);
         } else if (m.block_type() == EBlockType.Mithril) {
-          igetedsword = idm.item(105);
+          item = idm.item((int)EItemID.Mithril);
         } else if (m.block_type() == EBlockType.Uranus) {
-          igetedsword = idm.item(106);
+          item = idm.item((int)EItemID.Uranus);
         } else {
-          igetedsword = idm.item(102);
+          item = idm.item((int)EItemID.Coal);
         }
         if (!currentlayer.is_mineral_left(player.x_dir(), player.y_dir())) {
           attacked = 0;
-        } else if (player.getable_item(igetedsword.item_id(), 1)) {
+        } else if (player.getable_item(item.item_id(), 1)) {
           attacked = currentlayer.mine(player.x_dir(), player.y_dir());
           if (attacked == 1) {
-            player.get_item(igetedsword.item_id(), 1);
+            player.get_item(item.item_id(), 1);
             usedsword = player.use_equiped_sword();
           }
         } else {
           attacked = -2;
         }
-        msgs.Add(new SMsgData(EIBMessage.PLAYER_MINE, igetedsword, attacked, null));
+        msgs.Add(new SMsgData(EIBMessage.PLAYER_MINE, item, attacked, null));
       }
     }
     if (usedsword == 0) {
-      igetedsword = idm.item(player.broken_sword());
-      msgs.Add(new SMsgData(EIBMessage.ITEM_BROKEN, igetedsword, null, null));
+      item = idm.item(player.broken_sword());
+      msgs.Add(new SMsgData(EIBMessage.ITEM_BROKEN, item, null, null));
     }
     charm.act(currentlayer, player);
     if (msg_attack) {
@@ -543,8 +543,7 @@ public class CIBBrave {
     return asset.item_times(index);
   }
   public CIBItemData item_homestrage(int index) {
-    int i = itemid_homestrage(index);
-    return idm.item(i);
+    return idm.item(itemid_homestrage(index));
   }
 
   public int get_equiped_sword() {
@@ -564,8 +563,7 @@ public class CIBBrave {
     return player.times(index);
   }
   public CIBItemData item_posses(int index) {
-    int i = itemid_posses(index);
-    return idm.item(i);
+    return idm.item(itemid_posses(index));
   }
   public void get_characterid_list_in_currentlayer(ref List<int> charid_list) {
     charm.get_characterid_list_in_layer(ref charid_list, currentlayer.floor());
@@ -985,8 +983,7 @@ public class CIBBrave {
     if (item == null) {
       return false;
     }
-    int a = asset.count_empty(itemid) + player.count_empty(itemid);
-    return count <= a;
+    return count <= asset.count_empty(itemid) + player.count_empty(itemid);
   }
 
   public int tavern_state() {

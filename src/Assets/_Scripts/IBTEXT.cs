@@ -438,20 +438,20 @@ public static class IBTEXT //テキスト情報
         return string.Format(PLAYER_UNEQUIPITEM, item_name);
     }
 
-    public static string player_mine(string item_name, int hoge)
+    public static string player_mine(string item_name, int result)
     {
-        if(hoge == 0){
+        if(result == 0){
             return PLAYER_MINE_NOTHING;
-        }else if(hoge == -2){
+        }else if(result == -2){
             return string.Format(PLAYER_MINE_BAGFILLED, item_name);
         }else{
             return string.Format(PLAYER_MINE, item_name);
         }
     }
 
-    public static string player_cutdown(string tree_name, int hoge)
+    public static string player_cutdown(string tree_name, int remaining)
     {
-        switch(hoge){
+        switch(remaining){
             case 0:
                 return string.Format(PLAYER_CUTDOWN0, tree_name);
             case 1:
@@ -660,14 +660,14 @@ public static class IBTEXT //テキスト情報
         return string.Format(CLIENT_REQUEST_CONTENT, itemname, itemnum);
     }
 
-    public static string CLIENT_GREETING(IBCLIENT cliend_id, bool is_halt, bool is_cleared)
+    public static string CLIENT_GREETING(IBCLIENT client_id, bool is_halt, bool is_cleared)
     {
         if(is_halt == true){
-            return CLIENT_REFUSE(cliend_id);
+            return CLIENT_REFUSE(client_id);
         }else if(is_cleared == true){
-            return CLIENT_GAMEOVER(cliend_id);
+            return CLIENT_GAMEOVER(client_id);
         }else{
-            switch(cliend_id){
+            switch(client_id){
                 case IBCLIENT.MINISTER:
                     return CLIENT_MINISTER_GREETING;
                 case IBCLIENT.GENERAL:
@@ -684,9 +684,9 @@ public static class IBTEXT //テキスト情報
         }
     }
 
-    public static string CLIENT_REFUSE(IBCLIENT cliend_id)
+    public static string CLIENT_REFUSE(IBCLIENT client_id)
     {
-        switch(cliend_id){
+        switch(client_id){
             case IBCLIENT.MINISTER:
                 return CLIENT_MINISTER_REFUSE;
             case IBCLIENT.GENERAL:
@@ -702,9 +702,9 @@ public static class IBTEXT //テキスト情報
         }
     }
 
-    public static string CLIENT_GAMEOVER(IBCLIENT cliend_id)
+    public static string CLIENT_GAMEOVER(IBCLIENT client_id)
     {
-        switch(cliend_id){
+        switch(client_id){
             case IBCLIENT.MINISTER:
                 return CLIENT_MINISTER_GAMEOVER;
             case IBCLIENT.GENERAL:
@@ -720,9 +720,9 @@ public static class IBTEXT //テキスト情報
         }
     }
 
-    public static string client_talk_level0(IBCLIENT cliend_id)
+    public static string client_talk_level0(IBCLIENT client_id)
     {
-        switch(cliend_id){
+        switch(client_id){
             case IBCLIENT.MINISTER:
                 return CLIENT_MINISTER_TALK_LEVEL0;
             case IBCLIENT.GENERAL:
@@ -737,9 +737,9 @@ public static class IBTEXT //テキスト情報
                 return string.Empty;
         }
     }
-    public static string client_talk_level1(IBCLIENT cliend_id)
+    public static string client_talk_level1(IBCLIENT client_id)
     {
-        switch(cliend_id){
+        switch(client_id){
             case IBCLIENT.MINISTER:
                 return CLIENT_MINISTER_TALK_LEVEL1;
             case IBCLIENT.GENERAL:
@@ -755,9 +755,9 @@ public static class IBTEXT //テキスト情報
         }
     }
 
-    public static string client_talk_level2(IBCLIENT cliend_id)
+    public static string client_talk_level2(IBCLIENT client_id)
     {
-        switch(cliend_id){
+        switch(client_id){
             case IBCLIENT.MINISTER:
                 return CLIENT_MINISTER_TALK_LEVEL2;
             case IBCLIENT.GENERAL:
@@ -773,21 +773,21 @@ public static class IBTEXT //テキスト情報
         }
     }
 
-    public static string CLIENT_TALK(IBCLIENT cliend_id, int level, string objection_comment = "")
+    public static string CLIENT_TALK(IBCLIENT client_id, int level, string objection_comment = "")
     {
         if(objection_comment != string.Empty){
             return objection_comment;
         }else{
             switch(level){
                 case 0:
-                    return client_talk_level0(cliend_id);
+                    return client_talk_level0(client_id);
                 case 1:
-                    return client_talk_level1(cliend_id);
+                    return client_talk_level1(client_id);
                 case 2:
-                    return client_talk_level2(cliend_id);
+                    return client_talk_level2(client_id);
                 case 3:
                     {
-                        return client_talk_level2(cliend_id);
+                        return client_talk_level2(client_id);
                     }
                 default:
                     return string.Empty;

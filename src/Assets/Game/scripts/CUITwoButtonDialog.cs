@@ -91,7 +91,7 @@ public class CUITwoButtonDialog : MonoBehaviour , IUIUpDownBox_Notify {
 	public void select_button(int button = -1){
 
 		//今まで選択していないかどうか 
-		bool tfi = sel == -1 && visible_state() == EVisibleState.Visible;  
+		bool was_unselected = sel == -1 && visible_state() == EVisibleState.Visible;  
 
 		
 		//上キーか下キーが押された
@@ -138,7 +138,7 @@ public class CUITwoButtonDialog : MonoBehaviour , IUIUpDownBox_Notify {
 		}
 
 		//今まで非選択状態
-		if (tfi) {
+		if (was_unselected) {
 
 			//選択枠表示
 			gosel.SetActive(true);

@@ -570,7 +570,7 @@ class CIBBraveGameManagerStrategy_Client : CIBBraveGameManagerStrategy, IUIUpDow
                 }
                 else if (key.is_cancel()) {
                     state = ST_CMD;
-                    cmd.set_selected(2);
+                    cmd.set_selected(CMD_DELIVER);
 
                     se.play(IBSE.MENU, false, 1.0f);
                     yesnodlg.set_visible(false, false);
@@ -580,7 +580,7 @@ class CIBBraveGameManagerStrategy_Client : CIBBraveGameManagerStrategy, IUIUpDow
                     if (yesnodlg.selected() == 1) //いいえ
 					{
                         state = ST_CMD;
-                        cmd.set_selected(2);
+                        cmd.set_selected(CMD_DELIVER);
                         se.play(IBSE.MENU, false, 1.0f);
                         yesnodlg.set_visible(false, false);
                         return;
@@ -604,13 +604,13 @@ class CIBBraveGameManagerStrategy_Client : CIBBraveGameManagerStrategy, IUIUpDow
 
                     se.play( IBSE.OK, false, 1.0f );
                     state = ST_CMD;
-                    cmd.set_selected( 2 );
+                    cmd.set_selected( CMD_DELIVER );
                 }
             }
             else if (msgdlg.visible_state() == EVisibleState.Visible) {
                 if (key.is_ok() || key.is_cancel()) {
                     state = ST_CMD;
-                    cmd.set_selected(2);
+                    cmd.set_selected(CMD_DELIVER);
 
                     se.play(IBSE.MENU, false, 1.0f);
                     msgdlg.set_visible(false, false);

@@ -145,7 +145,7 @@ class CIBBraveGameManagerStrategy_King : CIBBraveGameManagerStrategy, IUIUpDownB
 
 	public void CUIUpDownBox_OnHide(bool no_anim, object from) {
 		if (goback) {
-			set_strategy(6, retcmd, null);
+			set_strategy(IBGMState.TOWN, retcmd, null);
 		}
 	}
 

@@ -348,13 +348,13 @@ public class CIBAssets
             return -1;
 
         int pos = 0;
-        int size;
-        m.pop_data(out size, ref pos);
+        int version;
+        m.pop_data(out version, ref pos);
 
         m.pop_data(out cash, ref pos);
 
         //バグ・1.2のアップデートで追加したＤＡＴＡに不備があったので。
-        if (size == 10001)
+        if (version == 10001)
             m.pop_data(out aborrowed, ref pos);
         else
             aborrowed = 0;

@@ -33,13 +33,13 @@ class CIBTalked
 
         mflags[rellevel] = true;
     }
-    public void set_talked(IBCLIENT clinet, int rellevel)
+    public void set_talked(IBCLIENT client, int rellevel)
     {
         if (3 <= rellevel)
         {
             rellevel = 2;
         }
-        cflags[(int)clinet * 3 + rellevel] = true;
+        cflags[(int)client * 3 + rellevel] = true;
     }
     #endregion
     
@@ -52,13 +52,13 @@ class CIBTalked
         }
         return mflags[rellevel];   
     }
-    public bool talked(IBCLIENT clinet, int rellevel)
+    public bool talked(IBCLIENT client, int rellevel)
     {
         if (3 <= rellevel)
         {
             rellevel = 2;
         }
-        return cflags[(int)clinet * 3 + rellevel];   
+        return cflags[(int)client * 3 + rellevel];   
     }
     #endregion
 

@@ -116,8 +116,7 @@ public static class IBTAVERN
     {
         
         string key = get_advice_key(state);
-        string text = csvdictionary.CCSVDictionary.value(key);
-        return text;
+        return csvdictionary.CCSVDictionary.value(key);
     }
 
     /// <summary>
@@ -150,8 +149,7 @@ public static class IBTAVERN
     public static string get_greeting(int state)
     {
         string key = get_greeting_key(state);
-        string text = csvdictionary.CCSVDictionary.value(key);
-        return text;
+        return csvdictionary.CCSVDictionary.value(key);
     }
 
     #endregion

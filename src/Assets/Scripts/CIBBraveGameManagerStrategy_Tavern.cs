@@ -10,7 +10,7 @@ using System.Collections.Generic;
 //
 class CIBBraveGameManagerStrategy_Tavern : CIBBraveGameManagerStrategy , IUIUpDownBox_Notify , IUITalkText_Notify {
 
-	GameObject	para;
+	GameObject	tavern;
 	GameObject	bg;
 	GameObject	attention;
 	CUIIconList	cmd;
@@ -79,7 +79,7 @@ class CIBBraveGameManagerStrategy_Tavern : CIBBraveGameManagerStrategy , IUIUpDo
 	}
 	void refresh_itemlist(IBPARTNER partner,int page)
 	{
-		List <CIBPartnerAbility> abilist = IBData.partnerability.get_ability(partner);
+		List <CIBPartnerAbility> abilities = IBData.partnerability.get_ability(partner);
 		int t;
 		int perpage = itemlist.count_item() -1 ;
 		int first = page * perpage ;
@@ -88,14 +88,14 @@ class CIBBraveGameManagerStrategy_Tavern : CIBBraveGameManagerStrategy , IUIUpDo
 		clear_itemlist();
 		for(t=first;t<=last;t++)
 		{
-			if( abilist.Count <= t )
+			if( abilities.Count <= t )
 				continue ;
 
-			CIBItemData item = abilist[t].itemdata();
-			set_itemlistitem(t - first +1 ,IBSPRITE.icon_item[item.item_image()],item.item_name(),abilist[t].unit_price,abilist[t].productibity);
-			this.abilist.Add(abilist[t]);
+			CIBItemData item = abilities[t].itemdata();
+			set_itemlistitem(t - first +1 ,IBSPRITE.icon_item[item.item_image()],item.item_name(),abilities[t].unit_price,abilities[t].productibity);
+			this.abilist.Add(abilities[t]);
 		}
-		pagef.set_page_count(get_pagecount(perpage,abilist.Count));
+		pagef.set_page_count(get_pagecount(perpage,abilities.Count));
 		pagef.set_page_index(page +1);
 	}
 	void refresh_info()
@@ -112,55 +112,55 @@ class CIBBraveGameManagerStrategy_Tavern : CIBBraveGameManagerStrategy , IUIUpDo
 	{
 		base.init(strategy_index ,strategymanager );
 		//	GameObject を取り出す
-		para = GameObject.Find("Tavern");
-		if(para == null )
+		tavern = GameObject.Find("Tavern");
+		if(tavern == null )
 		{
 			Debug.Log("dont make tavern invisible");
 			return ;
 		}
 		GameObject obj;
 
-		obj = para.transform.FindChild("CommandFrame").gameObject;
+		obj = tavern.transform.FindChild("CommandFrame").gameObject;
 		cmd = obj.GetComponent<CUIIconList>();
 		cmd.init(this);
 
-		obj = para.transform.FindChild("StakeholderInfoFrame").gameObject;
+		obj = tavern.transform.FindChild("StakeholderInfoFrame").gameObject;
 		sinfo = obj.GetComponent<CUIIBStakeholderInfo>();
 		sinfo.init(IBSPRITE.portrait_barman(),csvdictionary.CCSVDictionary.value("barman_name"));
 
-		obj = para.transform.FindChild("ExplainFrame").gameObject;
+		obj = tavern.transform.FindChild("ExplainFrame").gameObject;
 		exp = obj.GetComponent<CUISimpleText>();
 		exp.init(null);
 		
-		obj = para.transform.FindChild("ItemList").gameObject;
+		obj = tavern.transform.FindChild("ItemList").gameObject;
 		itemlist = obj.GetComponent<CUIIconList>();
 		itemlist.init(this);
 
-		obj = para.transform.FindChild("InfoFrame").gameObject;
+		obj = tavern.transform.FindChild("InfoFrame").gameObject;
 		info = obj.GetComponent<CUIIBInfoFrame>();
 		info.init();
 
-		obj = para.transform.FindChild("TalkTextFrame").gameObject;
+		obj = tavern.transform.FindChild("TalkTextFrame").gameObject;
 		talktxt = obj.GetComponent<CUITalkText>();
 		talktxt.init(0.06125f,3,null,this);
 
-		obj = para.transform.FindChild("MessageDialogFrame").gameObject;
+		obj = tavern.transform.FindChild("MessageDialogFrame").gameObject;
 		msgdlg = obj.GetComponent<CUIMessageDialog>();
 		msgdlg.init(csvdictionary.CCSVDictionary.value("ui_client_dialog_ok"),string.Empty,null);
 
-		obj = para.transform.FindChild("OrderDialogFrame").gameObject;
+		obj = tavern.transform.FindChild("OrderDialogFrame").gameObject;
 		orderdlg = obj.GetComponent<CUIIBOrderDialog>();
 		orderdlg.init(string.Empty,null);
 
-		obj = para.transform.FindChild("PageFrame").gameObject;
+		obj = tavern.transform.FindChild("PageFrame").gameObject;
 		pagef = obj.GetComponent<CUIIBPageFrame>();
 		pagef.init(1,0,"{0}/{1}");
 		pagef.set_visible(false);
 
-		attention = para.transform.FindChild("Attention").gameObject;
+		attention = tavern.transform.FindChild("Attention").gameObject;
 		attention.SetActive(false);
 
-		para.SetActive(false);
+		tavern.SetActive(false);
 		exp.set_visible(false,false);
 		
 		cmd.hide();
@@ -185,7 +185,6 @@ class CIBBraveGameManagerStrategy_Tavern : CIBBraveGameManagerStrategy , IUIUpDo
 	}
 	void set_orderdlg_count(CIBPartnerAbility ability ,int count)
 	{
-		CIBItemData item = ability.itemdata();
 		int deliver_week = ibbrave.date_week();
 		int deliver_day = ibbrave.date_day();
 		int deliver_intervaldays = CIBItemData.item_deliver_days(ability.productibity,count);
@@ -590,7 +589,7 @@ class CIBBraveGameManagerStrategy_Tavern : CIBBraveGameManagerStrategy , IUIUpDo
 	}
 	public override void OnStrategyStart(object param1,object param2)
 	{
-		para.SetActive(true);
+		tavern.SetActive(true);
 		exp.set_visible(true,false);
 		cmd.set_visible(true,false);
 		sinfo.set_visible(true,false);
@@ -609,7 +608,7 @@ class CIBBraveGameManagerStrategy_Tavern : CIBBraveGameManagerStrategy , IUIUpDo
 		//	お金、日時、スレイヤー状態など
 		refresh_info();
 
-		refresh_sinfo(0);
+		refresh_sinfo(CMD_BARMAN);
 		exp.set_text(string.Empty);
 
 		goback = false;
@@ -619,7 +618,7 @@ class CIBBraveGameManagerStrategy_Tavern : CIBBraveGameManagerStrategy , IUIUpDo
 	}
 	public override void OnStrategyFinish()
 	{
-		para.SetActive(false);
+		tavern.SetActive(false);
 	}
 	//
 	//	CUIUpDownBox Notify
@@ -677,7 +676,7 @@ class CIBBraveGameManagerStrategy_Tavern : CIBBraveGameManagerStrategy , IUIUpDo
 		{
 			if( goback)
 			{
-				set_strategy(6,TownCommandID.MISC,null);
+				set_strategy(IBGMState.TOWN,TownCommandID.MISC,null);
 			}
 		}
 	}

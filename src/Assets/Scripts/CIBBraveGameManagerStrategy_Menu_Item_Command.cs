@@ -41,7 +41,7 @@ class CIBBraveGameManagerStrategy_Menu_Item_Command : CIBBraveGameManagerStrateg
 
 		} else if(animmng.itemcommand_visiblestate() == EVisibleState.Visible){
 		} else if(animmng.itemcommand_visiblestate() == EVisibleState.Hide){
-			set_strategy(3);
+			set_strategy(IBGMState.MENU_ITEM);
 			return;
 		}
 
@@ -87,7 +87,7 @@ class CIBBraveGameManagerStrategy_Menu_Item_Command : CIBBraveGameManagerStrateg
 				animmng.hide_itemcommand();
 				animmng.hide_playeritem();
 				animmng.UI().hide_itemexplain();
-				set_strategy(1);
+				set_strategy(IBGMState.PLAYERMOVE);
 				process_message();
 			} else if(animmng.itemcommand_selected_index() == 1){
 				ibbrave.dispose_possesitem(selected);

@@ -4,7 +4,7 @@ class CIBBraveGameManagerStrategy_Menu : CIBBraveGameManagerStrategy {
 	// ダンジョンでメニューを開いている状態
 
 	// コマンドが閉じたあとに移るストラテジー
-	int next = 1;
+	int next = IBGMState.PLAYERMOVE;
 
 	public CIBBraveGameManagerStrategy_Menu()
 	{
@@ -27,18 +27,18 @@ class CIBBraveGameManagerStrategy_Menu : CIBBraveGameManagerStrategy {
 			animmng.UI().command_set_selected(i);
 			se.play(IBSE.CURSOR, false);
 		} else if(firstkeyflag.is_cancel() || firstkeyflag.is_misc()){
-			next = 1;
+			next = IBGMState.PLAYERMOVE;
 			animmng.hide_command();
 			se.play(IBSE.CANCEL, false);
 		} else if(firstkeyflag.is_ok()){
 			if(animmng.command_selected_index() == 0){
 				// アイテム
-				next = 3;
+				next = IBGMState.MENU_ITEM;
 			} else if(animmng.command_selected_index() == 1){
 				// マップの表示切替
 				minimap.refresh(ibbrave.current_layer(), ibbrave.char_player().x(), ibbrave.char_player().y());
 				go_minimap.SetActive(!go_minimap.activeSelf);
-				next = 1;
+				next = IBGMState.PLAYERMOVE;
 			}
 			animmng.hide_command();
 			se.play(IBSE.MENU, false);
@@ -55,7 +55,7 @@ class CIBBraveGameManagerStrategy_Menu : CIBBraveGameManagerStrategy {
 
 	public override void OnStrategyStart(System.Object param1, System.Object param2)
 	{
-		next = 1;
+		next = IBGMState.PLAYERMOVE;
 		animmng.show_command();
 	}
 

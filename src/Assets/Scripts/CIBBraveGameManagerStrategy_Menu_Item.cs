@@ -63,7 +63,7 @@ class CIBBraveGameManagerStrategy_Menu_Item : CIBBraveGameManagerStrategy {
 				se.play(IBSE.OK, false);
 			} else if(animmng.UI().item_selected_index() < ibbrave.char_player().num_items()){
 				animmng.show_itemcommand(animmng.UI().item_selected_index());
-				set_strategy(4, (System.Object)animmng.UI().item_selected_index());
+				set_strategy(IBGMState.MENU_ITEM_COMMAND, animmng.UI().item_selected_index());
 				se.play(IBSE.MENU, false);
 			}
 		}
@@ -83,7 +83,7 @@ class CIBBraveGameManagerStrategy_Menu_Item : CIBBraveGameManagerStrategy {
 			}
 			preparing = false;
 		} else if(animmng.playeritem_visiblestate() == EVisibleState.Hide){
-			set_strategy(1);
+			set_strategy(IBGMState.PLAYERMOVE);
 		}
 	}
 	

@@ -43,7 +43,7 @@ class CIBBraveGameManagerStrategy_Lorvedex : CIBBraveGameManagerStrategy {
 		if(buttonsflag_first == 0)
 			return ;
 
-		set_strategy(8,null,0);
+		set_strategy(IBGMState.CASTLE,null,0);
 	}
 	//
 	//
@@ -81,7 +81,7 @@ class CIBBraveGameManagerStrategy_Lorvedex : CIBBraveGameManagerStrategy {
 		}
 		else
 		{
-		set_strategy(8,null,0);
+		set_strategy(IBGMState.CASTLE,null,0);
 		}
 	}
 	//

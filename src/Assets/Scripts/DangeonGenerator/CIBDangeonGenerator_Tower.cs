@@ -133,7 +133,7 @@ public class CIBDangeonGenerator_Tower : IIBDangeonGenerator
     }
     public void get_exitlayer(ref List<SIBDangeonGenerator_DropItemManager_exitlayerresult> els)
     {
-        dim.get_existlayer(ref els, 2);
+        dim.get_existlayer(ref els, IBDungeon.CLOCKTOWER);
     }
     private EBlockType mapblocktype(CIBDungeonStructure ds,int x,int y)
     {
@@ -570,24 +570,24 @@ public class CIBDangeonGenerator_Tower : IIBDangeonGenerator
         }
         IBRAND.randsort(ref roomlist);
         ds.refresh_map(w, h);
-        foreach (SIBDangeonGenerator_DropItemManager_exitlayerresult dim in els)
+        foreach (SIBDangeonGenerator_DropItemManager_exitlayerresult item in els)
         {
-            if (dim.layer != layer)
+            if (item.layer != layer)
             {
                 continue;
             }
             iroom = ds.room(roomlist[point]);
-            if (dim.param!=0)
+            if (item.param!=0)
             {
                 //ドアに配置するアイテム
             }
-            else if (dim.item_id == EItemID.Vender)
+            else if (item.item_id == EItemID.Vender)
             {
                 set_vender(ds, iroom);
             }
             else
             {
-                ds.deploy_item((int)(dim.item_id), IBRAND.rand(iroom.left(), iroom.right()), IBRAND.rand(iroom.top(), iroom.bottom()));
+                ds.deploy_item((int)(item.item_id), IBRAND.rand(iroom.left(), iroom.right()), IBRAND.rand(iroom.top(), iroom.bottom()));
             }
             point++;
             if (roomlist.Count == point)

@@ -58,7 +58,7 @@ public enum IBCLIENT
 	NUM
 }
 
-// 王様との会話の段階 (CIBTalked: 信頼レベル 0-3)
+// 酒場のマスターとの会話の段階 (CIBTalked: 信頼レベル 0-3)
 public enum IBMASTER_TYPE
 {
 	NUM = 4

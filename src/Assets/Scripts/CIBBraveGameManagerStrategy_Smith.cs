@@ -242,7 +242,7 @@ class CIBBraveGameManagerStrategy_Smith : CIBBraveGameManagerStrategy, IUIUpDown
     {
         int w = ibbrave.date_week();
         int d = ibbrave.date_day();
-        int diff = CIBItemData.item_deliver_days((float)idt.item_productivity(), count);
+        int diff = CIBItemData.item_deliver_days(idt.item_productivity(), count);
 
         IBDATE.put_date_forward(ref w, ref d, diff);
 
@@ -451,7 +451,7 @@ class CIBBraveGameManagerStrategy_Smith : CIBBraveGameManagerStrategy, IUIUpDown
                 exp.set_text(string.Empty);
                 talktxt.talk(csvdictionary.CCSVDictionary.value("subcontractor_blacksmith_greeting"));
                 itemlist.set_visible(false, false);
-                cmd.set_selected(2);
+                cmd.set_selected(CMD_ORDER);
                 se.play(IBSE.MENU, false);
                 state = ST_CMD;
             }
@@ -535,7 +535,7 @@ class CIBBraveGameManagerStrategy_Smith : CIBBraveGameManagerStrategy, IUIUpDown
                         talktxt.talk(csvdictionary.CCSVDictionary.value("subcontractor_blacksmith_order"));
                         orderdlg.set_visible(false, false);
                         itemlist.set_visible(false, false);
-                        cmd.set_selected(2);
+                        cmd.set_selected(CMD_ORDER);
                         se.play(IBSE.OK, false);
                         state = ST_CMD;
                         orderitem = null;
@@ -606,7 +606,6 @@ class CIBBraveGameManagerStrategy_Smith : CIBBraveGameManagerStrategy, IUIUpDown
         set_landscape();
 		
 		cid = TownCommandID.get_clientid((int)param1);
-		int portraitid = TownCommandID.get_portraitindex((int)param1);
         cmd.set_item(CMD_WEAPON, csvdictionary.CCSVDictionary.value("smith_command_weapon"));
         cmd.set_item(CMD_SHIELD, csvdictionary.CCSVDictionary.value("smith_command_shield"));
         cmd.set_item(CMD_ORDER, csvdictionary.CCSVDictionary.value("smith_command_order"));
@@ -633,7 +632,7 @@ class CIBBraveGameManagerStrategy_Smith : CIBBraveGameManagerStrategy, IUIUpDown
     {
         if (goback)
         {
-            set_strategy(6, TownCommandID.MISC);
+            set_strategy(IBGMState.TOWN, TownCommandID.MISC);
         }
     }
 

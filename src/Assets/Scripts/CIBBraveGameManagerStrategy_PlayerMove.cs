@@ -72,7 +72,7 @@ class CIBBraveGameManagerStrategy_PlayerMove : CIBBraveGameManagerStrategy {
 
 		if(firstkeyflag.is_misc()){
 			se.play(IBSE.MENU, false);
-			set_strategy(2);
+			set_strategy(IBGMState.MENU);
 			return;
 		}
 
@@ -127,10 +127,10 @@ class CIBBraveGameManagerStrategy_PlayerMove : CIBBraveGameManagerStrategy {
 			animmng.clear_command();
 			if(ibbrave.is_evening()){
 				// 夕方になったので街へ
-				set_strategy(6, null, null);
+				set_strategy(IBGMState.TOWN, null, null);
 			} else {
 				// 倒れたので家へ(二日酔い)
-				set_strategy(7, 1, null);
+				set_strategy(IBGMState.HOME, 1, null);
 			}
 		}
 	}

@@ -151,7 +151,7 @@ class CIBBraveGameManagerStrategy_Title : CIBBraveGameManagerStrategy {
 					ibbrave.set_resume(uititle.selected_resume());
 					
 					ibbrave.create_dungeon();
-					set_strategy(5,1,null);
+					set_strategy(IBGMState.LORVEDEX,1,null);
 				}
 				return ;
 			}
@@ -233,7 +233,7 @@ class CIBBraveGameManagerStrategy_Title : CIBBraveGameManagerStrategy {
 					}
 					else
 					{
-						set_strategy(6,null,null);
+						set_strategy(IBGMState.TOWN,null,null);
 					}
 				}
 				return ;
@@ -278,7 +278,7 @@ class CIBBraveGameManagerStrategy_Title : CIBBraveGameManagerStrategy {
 		if(uititle.is_gamestart_start())
 		{
 			ibbrave.create_dungeon();
-			set_strategy(5,1,null);
+			set_strategy(IBGMState.LORVEDEX,1,null);
 			return ;
 		}
 	}

@@ -207,7 +207,7 @@ class CIBBraveGameManagerStrategy_Para : CIBBraveGameManagerStrategy , IUIUpDown
 	{
 		int deliver_week = ibbrave.date_week();
 		int deliver_day = ibbrave.date_day();
-		int deliver_intervaldays = CIBItemData.item_deliver_days((float)item.item_productivity(),count);
+		int deliver_intervaldays = CIBItemData.item_deliver_days(item.item_productivity(),count);
 		IBDATE.put_date_forward(ref deliver_week,ref deliver_day,deliver_intervaldays);
 		orderdlg.set_iteminfo(count,item.item_order_price(count),deliver_intervaldays,deliver_week,deliver_day);
 	}
@@ -537,7 +537,7 @@ class CIBBraveGameManagerStrategy_Para : CIBBraveGameManagerStrategy , IUIUpDown
 	{
 		if( goback)
 		{
-			set_strategy(6,TownCommandID.MISC,null);
+			set_strategy(IBGMState.TOWN,TownCommandID.MISC,null);
 		}
 	}
 	//
