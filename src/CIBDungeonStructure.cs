@@ -386,7 +386,7 @@ public class CIBDungeonStructure {
         bool inexist, outexist;
         bool einexist = false, eoutexist = false;
 
-        int rooms, paths, decos, items;
+        int room_count, path_count, deco_count, item_count;
         
         m.pop_data(out cid, ref p);
         m.pop_data(out mw, ref p);
@@ -399,10 +399,10 @@ public class CIBDungeonStructure {
         
         m.pop_data(out inexist, ref p);
         m.pop_data(out outexist, ref p);
-        m.pop_data(out rooms, ref p);
-        m.pop_data(out paths, ref p);
-        m.pop_data(out decos, ref p);
-        m.pop_data(out items, ref p);
+        m.pop_data(out room_count, ref p);
+        m.pop_data(out path_count, ref p);
+        m.pop_data(out deco_count, ref p);
+        m.pop_data(out item_count, ref p);
         
         if (cid == 10001) {
             m.pop_data(out einexist, ref p);
@@ -419,26 +419,26 @@ public class CIBDungeonStructure {
         }
         
         this.rooms.Clear();
-        for (int i = 0; i < rooms; i++) {
+        for (int i = 0; i < room_count; i++) {
             CIBDungeonRoom r = new CIBDungeonRoom(this, m.pop_child(ref cp));
             this.rooms.Add(r);
         }
         
         this.paths.Clear();
-        for (int i = 0; i < paths; i++) {
+        for (int i = 0; i < path_count; i++) {
             CIBDungeonPath pth = new CIBDungeonPath(this, m.pop_child(ref cp));
             this.paths.Add(pth);
         }
 
         this.decos.Clear();
-        for (int i = 0; i < decos; i++) {
+        for (int i = 0; i < deco_count; i++) {
             CIBDungeonDecoration d = new CIBDungeonDecoration();
             d.set_memento(this, m.pop_child(ref cp));
             this.decos.Add(d);
         }
 
         this.items.Clear();
-        for (int i = 0; i < items; i++) {
+        for (int i = 0; i < item_count; i++) {
             CIBDungeonDropItem d = new CIBDungeonDropItem();
             d.set_memento(this, m.pop_child(ref cp));
             this.items.Add(d);

@@ -205,8 +205,7 @@ public class CMapchipManager : MonoBehaviour {
 			b  = !(mapnid[index] == mapnid[get_index(x + 0, y + 1)]);
 		}
 
-        CMapchipData cmapdata   = mapchipdatad[mapchipid];
-        setobj.GetComponent<SpriteRenderer>().sprite = cmapdata.get_sprite_br(r, br, b);
+        setobj.GetComponent<SpriteRenderer>().sprite = mapchipdatad[mapchipid].get_sprite_br(r, br, b);
     }
 
 	public void init(string bg_spritename, int width, int height, int padding_hor, int padding_ver) {
@@ -282,7 +281,6 @@ public class CMapchipManager : MonoBehaviour {
         List<int> mapblockid = mapdatamanager.get_mapblockid_list();
 		for (int i=0;  i<mapblockid.Count;  ++i) {
             cmapchipdata    = new CMapchipData();
-            vmapdata        = new CMapBlockData();
             vmapdata    = mapdatamanager.mapdata(mapblockid[i]);
             
 

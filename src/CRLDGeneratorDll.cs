@@ -64,7 +64,7 @@ public static class CRLDGeneratorDll
 	private static int num_handle = 15;
 	private static int num_handle_mountain = 10;
 	public static int width = 40;
-	public static int heigh = 30;
+	public static int height = 30;
 
 	public static int lkdg_init(out int[] handles, int dungeon_id, int randseed, bool key_verified)
 	{
@@ -102,7 +102,7 @@ public static class CRLDGeneratorDll
 
 		int[] handles;
 		int ret;
-		if (dungeon_id == 3)
+		if (dungeon_id == IBDungeon.ALPINE)
 		{
 			ret = lkdg_init_mountain(out handles, randseed, key_verified);
 		}
@@ -126,7 +126,7 @@ public static class CRLDGeneratorDll
 			{
 				ret = lkdg_get_pathpos(handles[i], out posses[j], path[j]);
 			}
-			dgs.Add(new CRogueLikeDangeonGenerator(rooms, path, posses, width, heigh));
+			dgs.Add(new CRogueLikeDangeonGenerator(rooms, path, posses, width, height));
 		}
 
 		ret = lkdg_close(handles, handles.Length);

@@ -340,7 +340,7 @@ public class DungeonTests
 		ai.act(out act, out d, l, enemy);
 		ai.act(out act, out d, l, enemy); // on from the way it came
 		Assert.Equal(1, IB.get_flagnum(d));
-		Assert.Equal(d, l.get_movabledir(15, 4, 7) & d);
+		Assert.Equal(d, l.get_movabledir(15, 4, DGNL.PSBL_ANY) & d);
 
 		CIBCharacter hero = new CIBCharacter();
 		hero.set_pos(6, 4);

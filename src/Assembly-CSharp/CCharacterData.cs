@@ -1,6 +1,6 @@
 public class CCharacterData {
 		private string cname;
-		private string col;
+		private string coutline;
 		private string cimg;
 		private int cid;
 		private ECharacterType ctype;
@@ -47,7 +47,7 @@ public class CCharacterData {
 				amax = csv.si_cell (18, row);
 
 				cname = csvdictionary.CCSVDictionary.value ("character_name_" + cid);
-				col = csvdictionary.CCSVDictionary.value ("character_outline_" + cid);
+				coutline = csvdictionary.CCSVDictionary.value ("character_outline_" + cid);
 		}
 
 		public int id ()
@@ -62,7 +62,7 @@ public class CCharacterData {
 
 		public string outline ()
 		{
-				return col;
+				return coutline;
 		}
 
 		public string dungeon_living ()

@@ -22,7 +22,7 @@ public class CIBAICharacter : CIBCharacter
 
 	int memento_size()
 	{
-		return (int)((5+1)*sizeof(int));
+		return (5+1)*sizeof(int);
 	}
 
 

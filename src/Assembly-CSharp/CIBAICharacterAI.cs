@@ -27,7 +27,7 @@ abstract class CIBAICharacterAI
 
 	int memento_size()
 	{
-		return (int)((3+1)*sizeof(int) + 2*sizeof(bool));
+		return (3+1)*sizeof(int) + 2*sizeof(bool);
 	}
 
 
@@ -44,7 +44,7 @@ abstract class CIBAICharacterAI
 			return false;
 		}
 
-		return dungeonlayer.is_movable(x, y, IB.get_dirflag(diff_x, diff_y), 7);
+		return dungeonlayer.is_movable(x, y, IB.get_dirflag(diff_x, diff_y), DGNL.PSBL_ANY);
 	}
 
 	EDirFlag get_dirflag_rand(EDirFlag valid)
@@ -78,7 +78,7 @@ abstract class CIBAICharacterAI
 
 	protected EDirFlag moveon_path(CDungeonLayer dungeonlayer, int x, int y, EDirFlag prevdirflag)
 	{
-		EDirFlag valid = dungeonlayer.get_movabledir(x, y, 7);
+		EDirFlag valid = dungeonlayer.get_movabledir(x, y, DGNL.PSBL_ANY);
 
 		if(EDirFlag.NONE==prevdirflag)
 		{
@@ -109,7 +109,7 @@ abstract class CIBAICharacterAI
 		{
 			is_path = true;
 		}
-		else if(2 == IB.get_flagnum(dungeonlayer.get_movabledir(character.x(), character.y(), 7)))
+		else if(2 == IB.get_flagnum(dungeonlayer.get_movabledir(character.x(), character.y(), DGNL.PSBL_ANY)))
 		{
 			is_path = true;
 		}
@@ -131,7 +131,7 @@ abstract class CIBAICharacterAI
 			if(null == room)
 			{
 				//何らかの理由で部屋の中にいない。通路に戻ろうとする
-				valid = dungeonlayer.get_movabledir(character.x(), character.y(), 7);
+				valid = dungeonlayer.get_movabledir(character.x(), character.y(), DGNL.PSBL_ANY);
 				dirflag = IB.get_dirflag_nearest(-1, -1, character.x(), character.y(), valid);	
 
 				prevdirflag = dirflag;
@@ -145,7 +145,7 @@ abstract class CIBAICharacterAI
 			if(null == target)
 			{
 				//何らかの理由で部屋と繋がる道が無い。通路に戻ろうとする
-				valid = dungeonlayer.get_movabledir(character.x(), character.y(), 7);
+				valid = dungeonlayer.get_movabledir(character.x(), character.y(), DGNL.PSBL_ANY);
 				dirflag = IB.get_dirflag_nearest(-1, -1, character.x(), character.y(), valid);	
 				
 				prevdirflag = dirflag;
@@ -156,14 +156,14 @@ abstract class CIBAICharacterAI
 			px = target.x_connectingpoint(room.roomid);
 			py = target.y_connectingpoint(room.roomid);	
 
-			valid = dungeonlayer.get_movabledir(character.x(), character.y(), 7);
+			valid = dungeonlayer.get_movabledir(character.x(), character.y(), DGNL.PSBL_ANY);
 			dirflag = IB.get_dirflag_nearest(px, py, character.x(), character.y(), valid);			
 			
 		}
 		else
 		{
 
-			valid = dungeonlayer.get_movabledir(character.x(), character.y(), 7);
+			valid = dungeonlayer.get_movabledir(character.x(), character.y(), DGNL.PSBL_ANY);
 
 			dirflag = IB.get_dirflag_nearest(px, py, character.x(), character.y(), valid);
 

@@ -38,10 +38,10 @@ class CIBAICharacterAI_Attacker  : CIBAICharacterAI
 			if(EBlockType.Floor == dungeonlayer.mapblocktype(player.x(), player.y()) && 
 			   EBlockType.Floor == dungeonlayer.mapblocktype(character.x(), character.y()))
 			{
-				CIBDungeonRoom p1 = dungeonlayer.dungeonstructure().where_room(character.x(), character.y());
-				CIBDungeonRoom p2 = dungeonlayer.dungeonstructure().where_room(player.x(), player.y());
+				CIBDungeonRoom character_room = dungeonlayer.dungeonstructure().where_room(character.x(), character.y());
+				CIBDungeonRoom player_room = dungeonlayer.dungeonstructure().where_room(player.x(), player.y());
 
-				if(p1.roomid == p2.roomid)
+				if(character_room.roomid == player_room.roomid)
 				{
 					set_recognized(true);
 				}
@@ -74,7 +74,7 @@ class CIBAICharacterAI_Attacker  : CIBAICharacterAI
 
 		action = EAICHARACTER_ACT.MOVE;
 
-		valid = dungeonlayer.get_movabledir(character.x(), character.y(), 7);
+		valid = dungeonlayer.get_movabledir(character.x(), character.y(), DGNL.PSBL_ANY);
 
 		if(-1 == px)
 		{

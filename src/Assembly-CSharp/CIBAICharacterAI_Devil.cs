@@ -37,14 +37,14 @@ class CIBAICharacterAI_Devil  : CIBAICharacterAI
 
 	int get_roomid_character_exist(CDungeonLayer dungeonlayer, CIBCharacter character)
 	{
-		CIBDungeonRoom exist_room2 = dungeonlayer.dungeonstructure().where_room(character.x(), character.y());
+		CIBDungeonRoom exist_room = dungeonlayer.dungeonstructure().where_room(character.x(), character.y());
 
-		if(null == exist_room2)
+		if(null == exist_room)
 		{
 			return -1;
 		}
 		
-		return exist_room2.roomid;
+		return exist_room.roomid;
 	}
 	
 	public override void act(out EAICHARACTER_ACT action, out EDirFlag dirflag, 
@@ -65,7 +65,7 @@ class CIBAICharacterAI_Devil  : CIBAICharacterAI
 		}
 
 
-		EDirFlag valid=dungeonlayer.get_movabledir(character.x(), character.y(), 7);
+		EDirFlag valid=dungeonlayer.get_movabledir(character.x(), character.y(), DGNL.PSBL_ANY);
 
 
 

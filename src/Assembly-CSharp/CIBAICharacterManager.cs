@@ -194,11 +194,7 @@ public class CIBAICharacterManager {
 						int res;
 						if (character.type () == ECharacterType.GANG) {
 								if (charactercount.ContainsKey (character.id ())) {
-										int buf;
-
-										buf = charactercount [character.id ()];
-										buf--;
-										charactercount [character.id ()] = buf;
+										charactercount [character.id ()]--;
 
 										if (charactercount [character.id ()] == 0) {
 												charactercount.Remove (character.id ());

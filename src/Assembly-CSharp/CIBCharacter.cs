@@ -22,7 +22,7 @@ public class CIBCharacter
 
 	int memento_size()
 	{
-		return (int)((10+1)*sizeof(int));
+		return (10+1)*sizeof(int);
 	}
 
 	public void init_character(int max_hp, int atackp, int defencep)

@@ -15,14 +15,10 @@ public class CDungeonManager
     private void init_gene(string csvtext_dungeonstructure, string csvtext_dungeon)
     {
         genes.Clear();
-        IIBDangeonGenerator gene = new CIBDangeonGenerator_Mine();
-        genes.Add(gene);
-        gene = new CIBDangeonGenerator_Forest();
-        genes.Add(gene);
-        gene = new CIBDangeonGenerator_Tower();
-        genes.Add(gene);
-        gene = new CIBDangeonGenerator_Alpine();
-        genes.Add(gene);
+        genes.Add(new CIBDangeonGenerator_Mine());
+        genes.Add(new CIBDangeonGenerator_Forest());
+        genes.Add(new CIBDangeonGenerator_Tower());
+        genes.Add(new CIBDangeonGenerator_Alpine());
         foreach (var item in genes)
         {
             item.init();
@@ -81,8 +77,7 @@ public class CDungeonManager
         init_gene(csvtext_dungeonstructure, csvtext_dungeon);
         for(int i=0;i<IBDungeon.COUNT;i++)
         {
-            var dgn = new CDungeon();
-            dgns.Add(dgn);
+            dgns.Add(new CDungeon());
         }
     }
 

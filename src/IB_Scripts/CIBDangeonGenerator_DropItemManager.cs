@@ -33,7 +33,7 @@ static class CIBDangeonGenerator_Vender
 
     private static int get_layerindex(int layer)
     {
-        return layer / 5;
+        return layer / IBCONST.LAYER_SPLIT;
     }
 
     public static void init()

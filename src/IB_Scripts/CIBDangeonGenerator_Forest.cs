@@ -67,7 +67,7 @@ public class CIBDangeonGenerator_Forest : IIBDangeonGenerator
 
     public void get_exitlayer(ref List<SIBDangeonGenerator_DropItemManager_exitlayerresult> els)
     {
-        dim.get_existlayer(ref els, 1);
+        dim.get_existlayer(ref els, IBDungeon.FOREST);
     }
 
 
@@ -137,8 +137,8 @@ public class CIBDangeonGenerator_Forest : IIBDangeonGenerator
 
     private EBlockID get_decorationpath(int layer)
     {
-        if (layer < 5) { return EBlockID.WallF1d; }
-        if (layer < 10) { return EBlockID.WallF2d; }
+        if (layer < IBCONST.LAYER_SPLIT) { return EBlockID.WallF1d; }
+        if (layer < IBCONST.LAYER_SPLIT * 2) { return EBlockID.WallF2d; }
         return EBlockID.WallF3d;
     }
 
@@ -188,10 +188,10 @@ public class CIBDangeonGenerator_Forest : IIBDangeonGenerator
             }
         }
         {
-            var gh = new CIBDungeonGate(ret, true, layer);
-            gh.set_pos(ix, iy, irid);
-            gh = new CIBDungeonGate(ret, false, layer);
-            gh.set_pos(ox, oy, orid);
+            var gate = new CIBDungeonGate(ret, true, layer);
+            gate.set_pos(ix, iy, irid);
+            gate = new CIBDungeonGate(ret, false, layer);
+            gate.set_pos(ox, oy, orid);
         }
         EBlockID dp = get_decorationpath(layer);
         for(int i = 0; i < ox; i++)
@@ -207,7 +207,7 @@ public class CIBDangeonGenerator_Forest : IIBDangeonGenerator
         ret.pushback_decoration(-2, iy, dp);
 
 
-        CIBDungeonRoom a;
+        CIBDungeonRoom iroom;
         var indexes = new List<int>();
         int i2 = 0;
         ret.get_rooms(ref indexes);
@@ -216,22 +216,22 @@ public class CIBDangeonGenerator_Forest : IIBDangeonGenerator
         foreach(var item in els)
         {
             if (item.layer != layer) { continue; }
-            a = ret.room(indexes[i2]);
+            iroom = ret.room(indexes[i2]);
             if (item.item_id == EItemID.Vender)
             {
-                set_vender(ret, a);
+                set_vender(ret, iroom);
             }
             else if (item.item_id == EItemID.Timber)
             {
-                set_timber(ret, a);
+                set_timber(ret, iroom);
             }
             else if (item.item_id == EItemID.SacredTimber)
             {
-                set_scaredtimber(ret, a, item.amount);
+                set_scaredtimber(ret, iroom, item.amount);
             }
             else
             {
-                ret.deploy_item((int)item.item_id, IBRAND.rand(a.left(0), a.right(0), 1), IBRAND.rand(a.top(), a.bottom(), 1));
+                ret.deploy_item((int)item.item_id, IBRAND.rand(iroom.left(0), iroom.right(0), 1), IBRAND.rand(iroom.top(), iroom.bottom(), 1));
             }
             i2++;
             if (indexes.Count == i2) { break; }

@@ -150,7 +150,7 @@ public class CIBDangeonGenerator_Mine : IIBDangeonGenerator
 
     public void get_exitlayer(ref List<SIBDangeonGenerator_DropItemManager_exitlayerresult> els)
     {
-        dim.get_existlayer(ref els, 0);
+        dim.get_existlayer(ref els, IBDungeon.MINE);
     }
 
     private void set_vender(CIBDungeonStructure ds, CIBDungeonRoom room)
@@ -184,10 +184,10 @@ public class CIBDangeonGenerator_Mine : IIBDangeonGenerator
             }
         }
         {
-            var gh = new CIBDungeonGate(ret, true, layer);
-            gh.set_pos(ix, iy, irid);
-            gh = new CIBDungeonGate(ret, false, layer);
-            gh.set_pos(ox, oy, orid);
+            var gate = new CIBDungeonGate(ret, true, layer);
+            gate.set_pos(ix, iy, irid);
+            gate = new CIBDungeonGate(ret, false, layer);
+            gate.set_pos(ox, oy, orid);
         }
 
         var indexes = new List<int>();

@@ -817,9 +817,9 @@ public class CIBAnimationManager : MonoBehaviour , IUITalkText_Notify {
 			currentlayer=ibbrave.current_layer();
 
 			if( currentlayer.dungeon_id()== IBDungeon.CLOCKTOWER){
-				if( currentlayer.floor()<5){
+				if( currentlayer.floor()<IBCONST.LAYER_SPLIT){
 					mcmng.set_background_scale(3);
-				}else if( currentlayer.floor() < 10){
+				}else if( currentlayer.floor() < IBCONST.LAYER_SPLIT * 2){
 					mcmng.set_background_scale(2);
 				}else{
 					mcmng.set_background_scale(1);
@@ -876,7 +876,6 @@ public class CIBAnimationManager : MonoBehaviour , IUITalkText_Notify {
 
 	void OnDevilTalking()
 	{
-		CUITalkText twindow=ui.talktextwindow();
 	}
 
 	public void CUITalkText_OnTalking( string c)
@@ -1124,11 +1123,11 @@ public class CIBAnimationManager : MonoBehaviour , IUITalkText_Notify {
 	int	player_img_level(){
 		int level=ibbrave.client_rellv_max();
 		if( level == 0){
-			return 0;
+			return CHARACTERANIM.P1;
 		}else if( level ==1){
-			return 100;
+			return CHARACTERANIM.P2;
 		}
-		return 200;
+		return CHARACTERANIM.P3;
 	}
 	public void OnUpdate()
 	{

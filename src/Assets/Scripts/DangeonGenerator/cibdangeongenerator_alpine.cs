@@ -278,7 +278,7 @@ public class CIBDangeonGenerator_Alpine : IIBDangeonGenerator {
 	public CIBDungeonStructure generate( CRogueLikeDangeonGenerator generator, Int32 layer, List<SIBDangeonGenerator_DropItemManager_exitlayerresult> els ) {
 
 		if( layer == layer_max() - 1 ) {
-			return get_devil_structure( CRLDGeneratorDll.width, CRLDGeneratorDll.heigh );
+			return get_devil_structure( CRLDGeneratorDll.width, CRLDGeneratorDll.height );
 		}
 
 		gene = generator;

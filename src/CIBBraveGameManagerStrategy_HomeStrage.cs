@@ -166,7 +166,7 @@ class CIBBraveGameManagerStrategy_HomeStrage : CIBBraveGameManagerStrategy, IUIU
 		newdaydlg = obj.GetComponent<CUIMessageDialog>();
 		newdaydlg.init(CCSVDictionary.value("ui_town_dialog_ok"), string.Empty, this);
     newdaydlg.set_visible(false, true);
-    newdaydlg_list = (obj.transform.FindChild("MissionList").gameObject as GameObject).GetComponent<CUIIconListScroll>();
+    newdaydlg_list = obj.transform.FindChild("MissionList").gameObject.GetComponent<CUIIconListScroll>();
     newdaydlg_list.init ( null );
     newdaydlg_list.register_subitem_key ( "Content" );
     newdaydlg_list.set_visible(false, true);
@@ -1108,15 +1108,15 @@ class CIBBraveGameManagerStrategy_HomeStrage : CIBBraveGameManagerStrategy, IUIU
   int get_storage_empty_page()
   {
     int itemlistnum = ilistL.count_item() - 1;
-    int ammount;
-    ammount = ibbrave.ibasset().get_index_of_itemempty();
-    if (ammount == -1)
+    int empty_index;
+    empty_index = ibbrave.ibasset().get_index_of_itemempty();
+    if (empty_index == -1)
     {
       return (ibbrave.num_homestrage() - 1) / itemlistnum;
     }
     else
     {
-      return ammount / itemlistnum;
+      return empty_index / itemlistnum;
     }
   }
     
@@ -1184,7 +1184,7 @@ class CIBBraveGameManagerStrategy_HomeStrage : CIBBraveGameManagerStrategy, IUIU
     {
       if (state == STATE.goback)
       {
-        set_strategy(6, (object)TownCommandID.HOME, null);
+        set_strategy(IBGMState.TOWN, TownCommandID.HOME, null);
       }
     }
     else if (from == (object)newdaydlg && state == STATE.hangover)

@@ -302,7 +302,7 @@ public class CDungeonLayer {
 				if(-dist < yy && yy < dist && -dist < xx && xx < dist)	continue;	//外周のみ探す
 
 				if(!is_passable(xadded, yadded, DGNL.PSBL_LAND))	continue;
-				if(odm.objectdata((EIBObjectID)object_id(xadded, yadded)	) != null)	continue;
+				if(odm.objectdata(object_id(xadded, yadded)	) != null)	continue;
 				if(idm.item(					drop_itemid(xadded, yadded)	) != null)	continue;
 
 				poslist.Add(xadded*100+yadded);
@@ -367,8 +367,6 @@ public class CDungeonLayer {
 	void refresh_mineral_chip(int x, int y) {
 		CMapBlockData block		= mapblock(x, y);
 
-		int xy					= get_index(x, y);
-		
 		int now_mining			= dgstruct.map_objectparam(x, y);
 
 		int clip_head			= (block.block_id() / 10)*10;
@@ -400,8 +398,6 @@ public class CDungeonLayer {
 		if(block == null)		return false;
 		if(!block.is_mineral())	return false;
 
-		int xy = get_index(x, y);
-
 		int now_mining = dgstruct.map_objectparam(x, y);
 		if(now_mining == 0)		return false;
 
@@ -412,8 +408,6 @@ public class CDungeonLayer {
 		CMapBlockData block = mapblock(x, y);
 		if(block == null)		return -1;
 		if(!block.is_mineral())	return -1;
-
-		int xy = get_index(x, y);
 
 		int now_mining = dgstruct.map_objectparam(x, y);
 		if(now_mining == 0)		return 0;
@@ -504,7 +498,7 @@ public class CDungeonLayer {
 		}
 
 		//部屋の場合
-		if((int)mapblocktype(x, y) == (int)EBlockType.Floor) {
+		if(mapblocktype(x, y) == EBlockType.Floor) {
 			set_visited_room(dgstruct.get_roomid_included_pos(x, y), visited);
 
 		//内ゲートの場合
@@ -606,7 +600,7 @@ public class CDungeonLayer {
 	public EIBObjectID object_id(int x, int y) {
 		if(out_of_range(x, y))	return EIBObjectID.None;
 
-		return (EIBObjectID)dgstruct.map_objectid(x, y);
+		return dgstruct.map_objectid(x, y);
 	}
 
 	public int drop_itemid(int x, int y) {
@@ -619,7 +613,7 @@ public class CDungeonLayer {
 	public int object_param(int x, int y) {
 		if(out_of_range(x, y))			return 0;
 
-		return (int)dgstruct.map_objectparam(x, y);
+		return dgstruct.map_objectparam(x, y);
 	}
 
 	public CIBObjectData objectblock(int x, int y) {
