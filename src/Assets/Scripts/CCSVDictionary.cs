@@ -18,8 +18,8 @@ public static class CCSVDictionary {
     public static void init( CCSVReader csv, String error_return = "" ) {
         dic.Clear( );
         for( int ii = 0 ; ii < csv.num_row( ) ; ii ++ ) {
-            String key  = csv.s_cell( 1, ii ).Replace( "\\n", Environment.NewLine );
-            dic[csv.s_cell( 0, ii )] = key;
+            String val  = csv.s_cell( 1, ii ).Replace( "\\n", Environment.NewLine );
+            dic[csv.s_cell( 0, ii )] = val;
         }
         errorret    = error_return;
     }

@@ -168,9 +168,9 @@ static class TownCommandID
     }
   }
 
-  public static int get_towncommandid(IBCLIENT cliend_id)
+  public static int get_towncommandid(IBCLIENT client_id)
   {
-      switch (cliend_id)
+      switch (client_id)
       {
           case IBCLIENT.MINISTER:
               return MINISTER;

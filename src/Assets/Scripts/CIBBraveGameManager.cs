@@ -84,7 +84,7 @@ public class CIBBraveGameManager : MonoBehaviour
         log.Add("font:" + stopwatch.ElapsedMilliseconds);
 
         // create RANDsingleton
-        int randinit = IBRAND.init(-1);
+        IBRAND.init(-1);
         log.Add("rand:" + stopwatch.ElapsedMilliseconds);
 
         var mapchip = Resources.Load("CSV/mapchip") as TextAsset;

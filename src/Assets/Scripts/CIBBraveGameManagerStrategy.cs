@@ -134,8 +134,7 @@ class CIBBraveGameManagerStrategy
     }
     string get_path()
     {
-        string path = System.DateTime.Now.ToString("yyyyMMddHHmm") + ".ibs";
-        return path;
+        return System.DateTime.Now.ToString("yyyyMMddHHmm") + ".ibs";
     }
 
     public string save()

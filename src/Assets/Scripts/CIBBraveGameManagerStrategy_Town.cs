@@ -70,7 +70,7 @@ class CIBBraveGameManagerStrategy_Town : CIBBraveGameManagerStrategy, IUIUpDownB
     newdaydlg_list.clear_contentitem();
     var clientmanager = ibbrave.clientmanager();
 
-    for (var id = IBCLIENT.MINISTER; (int)id < 5; ++id)
+    for (var id = IBCLIENT.MINISTER; id < IBCLIENT.NUM; ++id)
     {
       // この子達からのご依頼の数だけ回しますよ
       for (var idx = 0; idx < clientmanager.num_offered_mission(id); ++ idx)
@@ -326,7 +326,7 @@ class CIBBraveGameManagerStrategy_Town : CIBBraveGameManagerStrategy, IUIUpDownB
 
           // ダンジョンエンター
           this.ibbrave.enter_dungeon(IBDungeon.MINE);
-          this.set_strategy(1, 1);
+          this.set_strategy(IBGMState.PLAYERMOVE, 1);
           se.play(IBSE.MENU);
         }
         else if (towncommand == TownCommandID.FOREST)
@@ -336,7 +336,7 @@ class CIBBraveGameManagerStrategy_Town : CIBBraveGameManagerStrategy, IUIUpDownB
 
           // ダンジョンエンター
           this.ibbrave.enter_dungeon(IBDungeon.FOREST);
-          this.set_strategy(1, 1);
+          this.set_strategy(IBGMState.PLAYERMOVE, 1);
           se.play(IBSE.MENU);
         }
         else if (towncommand == TownCommandID.CLOCK)
@@ -346,7 +346,7 @@ class CIBBraveGameManagerStrategy_Town : CIBBraveGameManagerStrategy, IUIUpDownB
 
           // ダンジョンエンター
           this.ibbrave.enter_dungeon(IBDungeon.CLOCKTOWER);
-          this.set_strategy(1, 1);
+          this.set_strategy(IBGMState.PLAYERMOVE, 1);
           se.play(IBSE.MENU);
         }
         else if (towncommand == TownCommandID.ALPINE)
@@ -356,38 +356,38 @@ class CIBBraveGameManagerStrategy_Town : CIBBraveGameManagerStrategy, IUIUpDownB
 
           // ダンジョンエンター
           this.ibbrave.enter_dungeon(IBDungeon.ALPINE);
-          this.set_strategy(1, 1);
+          this.set_strategy(IBGMState.PLAYERMOVE, 1);
           se.play(IBSE.MENU);
         }
         else if (towncommand == TownCommandID.HOME)
         {
           se.play(IBSE.MENU);
-          this.set_strategy(7, null);
+          this.set_strategy(IBGMState.HOME, null);
         }
         else if (TownCommandID.AUDIENCE == towncommand)
         {
-          this.set_strategy(8, towncommand, this.ibbrave.is_cleared() == false ? 1 : 2);
+          this.set_strategy(IBGMState.CASTLE, towncommand, this.ibbrave.is_cleared() == false ? 1 : 2);
           se.play(IBSE.MENU);
         }
         else if (TownCommandID.ORDER <= towncommand && towncommand <= TownCommandID.ORDER_E)
         {
           // 発注先の行動に入る
-          this.set_strategy(9, towncommand, null);
+          this.set_strategy(IBGMState.CLIENT, towncommand, null);
           se.play(IBSE.MENU);
         }
         else if (TownCommandID.WEAPONSHOP == towncommand)
         {
-          this.set_strategy(10, towncommand, null);
+          this.set_strategy(IBGMState.SMITH, towncommand, null);
           se.play(IBSE.MENU);
         }
         else if (TownCommandID.PARASHOUSE == towncommand)
         {
-          this.set_strategy(11, towncommand, null);
+          this.set_strategy(IBGMState.PARA, towncommand, null);
           se.play(IBSE.MENU);
         }
         else if (TownCommandID.TAVERN == towncommand)
         {
-          this.set_strategy(12, towncommand, null);
+          this.set_strategy(IBGMState.TAVERN, towncommand, null);
           se.play(IBSE.MENU);
         }
         else if (towncommand == TownCommandID.TAKEDAYOFF)

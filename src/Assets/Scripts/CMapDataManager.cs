@@ -55,11 +55,11 @@ public class CMapDataManager
         // If block_type is Mineral, do not search and compare. Return 'mineral' value immediately
         switch (block_type)
         {
-            case EBlockType.Coal:          return bddic[44];
-            case EBlockType.Iron:          return bddic[54];
-            case EBlockType.Gold:          return bddic[64];
-            case EBlockType.Mithril:          return bddic[74];
-            case EBlockType.Uranus:       return bddic[84];
+            case EBlockType.Coal:          return bddic[(int)EBlockID.Coal4];
+            case EBlockType.Iron:          return bddic[(int)EBlockID.Iron4];
+            case EBlockType.Gold:          return bddic[(int)EBlockID.Gold4];
+            case EBlockType.Mithril:          return bddic[(int)EBlockID.Mithril4];
+            case EBlockType.Uranus:       return bddic[(int)EBlockID.Uranus4];
             default:
                 foreach(KeyValuePair<int, CMapBlockData> mapblockdata in bddic)
                 {

@@ -184,7 +184,7 @@ public class CIBClientManager {
 
     /// いずれかの依頼主の信頼度が最高レベルに達したか
     public bool    is_cleared() {
-        return reliability_level_max() == 3;
+        return reliability_level_max() == IBMISSION.max_level;
     }
 
     /// 全依頼主の内、最高信頼度(0-3)を返す

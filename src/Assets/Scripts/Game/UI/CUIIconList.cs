@@ -71,8 +71,7 @@ public class CUIIconList : MonoBehaviour
 		}
 		
 		RectTransform itemrect = goleft.GetComponent<RectTransform>();
-		Vector2 size = itemrect.sizeDelta;
-		Vector2 itemsize = new Vector2( size.x, itemrect.sizeDelta.y );
+		Vector2 itemsize = itemrect.sizeDelta;
 		
 		framewidth = rect.sizeDelta.x;
 		frameheight = itemnum * ( itemsize.y + 5.0f ) +
@@ -81,7 +80,7 @@ public class CUIIconList : MonoBehaviour
 					  
 		for ( int i = 1 ; i < itemnum ; i++ )
 		{
-			go = ( GameObject ) Instantiate( goleft );
+			go = Instantiate( goleft );
 			go.transform.SetParent( transform );
 			go.transform.position = new Vector3( goleft.transform.position.x, get_itemy(i) );
 			go.GetComponent<RectTransform>().sizeDelta = itemsize;

@@ -53,7 +53,7 @@ public static class IB
 	//----------------
 	public static EDirFlag get_dirflag_not( EDirFlag dirflag )
 	{
-		return ( EDirFlag )(~( int )dirflag & 255);
+		return ( EDirFlag )(~( int )dirflag & ( int )EDirFlag.ANY);
 	}
 	//----------------
 	// 一番近いフラグを返す
@@ -134,7 +134,7 @@ public static class IB
 	//----------------
 	public static bool is_movable( EDirFlag movable , EDirFlag dirflag )
 	{
-		if( dirflag == 0 ){
+		if( dirflag == EDirFlag.NONE ){
 			return false;
 		}
 		return !(( movable & dirflag ) == 0 );

@@ -464,7 +464,7 @@ class CCAPlayerWeaponAdjust
 
 	public int count_dir()
 	{
-		return 8;
+		return CHARACTERANIM.COUNT_DIR;
 	}
 
 	public int count_anim()
@@ -775,31 +775,31 @@ public class CCharacterAnimManager
 		Sprite[] shield = Resources.LoadAll<Sprite>("Sprites/" + shieldfile); //shield
 		Sprite[] sws;
 		int i,j;
-		int wcnt = sword.Length / 8 / 2; //剣の種類を取得
+		int wcnt = sword.Length / CHARACTERANIM.COUNT_DIR / 2; //剣の種類を取得
 		for (i = 0;i < wcnt;i++) //剣の数
 		{
-			sws = new Sprite[8];
-			for (j = 0;j < 8;j ++) //方向
+			sws = new Sprite[CHARACTERANIM.COUNT_DIR];
+			for (j = 0;j < CHARACTERANIM.COUNT_DIR;j ++) //方向
 			{
-				sws[j] = sword[i * 8 * 2 + j];
+				sws[j] = sword[i * CHARACTERANIM.COUNT_DIR * 2 + j];
 			}
 			IBSPRITE.swordimg.Add(sws);
 
-			sws = new Sprite[8];
-			for (j = 0;j < 8;j ++) //方向
+			sws = new Sprite[CHARACTERANIM.COUNT_DIR];
+			for (j = 0;j < CHARACTERANIM.COUNT_DIR;j ++) //方向
 			{
-				sws[j] = sword[i * 8 * 2 + 8 + j];
+				sws[j] = sword[i * CHARACTERANIM.COUNT_DIR * 2 + CHARACTERANIM.COUNT_DIR + j];
 			}
 			IBSPRITE.swordaimg.Add(sws);
 		}
 
-		wcnt = shield.Length / 8; //盾の種類を取得
+		wcnt = shield.Length / CHARACTERANIM.COUNT_DIR; //盾の種類を取得
 		for (i = 0;i < wcnt;i++)
 		{
-		sws = new Sprite[8];
-			for (j = 0;j < 8;j ++) //方向
+		sws = new Sprite[CHARACTERANIM.COUNT_DIR];
+			for (j = 0;j < CHARACTERANIM.COUNT_DIR;j ++) //方向
 			{
-				sws[j] = shield[i * 8 + j];
+				sws[j] = shield[i * CHARACTERANIM.COUNT_DIR + j];
 			}
 			IBSPRITE.shieldimg.Add(sws);
 		}
@@ -818,7 +818,7 @@ public class CCharacterAnimManager
 		{
 			// 移動
 			animsprite.Clear();
-			index = IBSPRITE.get_animationsprite_index(dir,1,charanim.character_id() == -1);
+			index = IBSPRITE.get_animationsprite_index(dir,CHARACTERANIM.WALK,charanim.character_id() == -1);
 			for (var i = 0;i < CHARACTERANIM.COUNT_KEYFRAME_WALK;i++)
 			{
 				animsprite.Add(sprites[index + i]);
@@ -829,7 +829,7 @@ public class CCharacterAnimManager
 
 			// 攻撃
 			animsprite.Clear();
-			index = IBSPRITE.get_animationsprite_index(dir,2,charanim.character_id() == -1);
+			index = IBSPRITE.get_animationsprite_index(dir,CHARACTERANIM.ATTACK,charanim.character_id() == -1);
 			for (var i = 0;i < CHARACTERANIM.COUNT_KEYFRAME_ATTACK;i++)
 			{
 				animsprite.Add(sprites[index + i]);
@@ -840,7 +840,7 @@ public class CCharacterAnimManager
 
 			// ダメージ
 			animsprite.Clear();
-			index = IBSPRITE.get_animationsprite_index(dir,3,charanim.character_id() == -1);
+			index = IBSPRITE.get_animationsprite_index(dir,CHARACTERANIM.DAMAGE,charanim.character_id() == -1);
 			for (var i = 0;i < CHARACTERANIM.COUNT_KEYFRAME_DAMAGE;i++)
 			{
 				animsprite.Add(sprites[index + i]);
@@ -851,7 +851,7 @@ public class CCharacterAnimManager
 
 			// アイテム使用
 			animsprite.Clear();
-			index = IBSPRITE.get_animationsprite_index(dir,4,charanim.character_id() == -1);
+			index = IBSPRITE.get_animationsprite_index(dir,CHARACTERANIM.USEITEM,charanim.character_id() == -1);
 			if (index != -1)
 			{
 				int i;
@@ -876,7 +876,7 @@ public class CCharacterAnimManager
 
 			// 寝蹴り
 			animsprite.Clear();
-			index = IBSPRITE.get_animationsprite_index(dir,3,charanim.character_id() == -1);
+			index = IBSPRITE.get_animationsprite_index(dir,CHARACTERANIM.DAMAGE,charanim.character_id() == -1);
 			for (var i = 0;i < CHARACTERANIM.COUNT_KEYFRAME_BEDOWN1;i++)
 			{
 				animsprite.Add(sprites[index]);
@@ -892,7 +892,7 @@ public class CCharacterAnimManager
 
 			// 止まり
 			animsprite.Clear();
-			index = IBSPRITE.get_animationsprite_index(dir,1,charanim.character_id() == -1);
+			index = IBSPRITE.get_animationsprite_index(dir,CHARACTERANIM.WALK,charanim.character_id() == -1);
 			animsprite.Add(sprites[index]);
 			charanim.pushback_sprite(CHARACTERANIM.get_animid(CHARACTERANIM.SLEEP,dir,plv)
 									,animsprite
@@ -970,7 +970,7 @@ public class CCharacterAnimManager
 		{
 			return;
 		}
-		CCharacterAnim charanim = (CCharacterAnim)chars[character_id];
+		CCharacterAnim charanim = chars[character_id];
 		charanim.set_visible(visible);
 	}
 
@@ -1000,7 +1000,7 @@ public class CCharacterAnimManager
 		{
 			return;
 		}
-		CCharacterAnim charanim = (CCharacterAnim)chars[character_id];
+		CCharacterAnim charanim = chars[character_id];
 		charanim.move(x, y, quickly, sleep);
 	}
 		
@@ -1011,7 +1011,7 @@ public class CCharacterAnimManager
 		{
 			return;
 		}
-		CCharacterAnim charanim = (CCharacterAnim)chars[character_id];
+		CCharacterAnim charanim = chars[character_id];
 		charanim.set_dir(dirflag);
 		charanim.attack();
 	}
@@ -1019,7 +1019,7 @@ public class CCharacterAnimManager
 	// プレイヤーアイテム使用アニメーション開始
 	public void useitem(EDirFlag dirflag)
 	{
-		CCharacterAnim charanim = (CCharacterAnim)chars[-1];
+		CCharacterAnim charanim = chars[-1];
 		charanim.set_dir(dirflag);
 		charanim.useitem();
 	}
@@ -1067,7 +1067,7 @@ public class CCharacterAnimManager
 		{
 			return;
 		}
-		CCharacterAnim charanim = (CCharacterAnim)chars[character_id];
+		CCharacterAnim charanim = chars[character_id];
 		GameObject.Destroy(charanim.return_gameobj());
 		chars.Remove(character_id);
 	}

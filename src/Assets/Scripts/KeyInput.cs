@@ -32,9 +32,9 @@ public static class KeyInput {
     }
 
     public static EKeyInput_PadDir get_paddir( String paddir_string ) {
-        foreach( EKeyInput_PadDir keycode in Enum.GetValues( typeof( EKeyInput_PadDir ) ) ) {
-            if( keycode.ToString( ) != paddir_string ) continue;
-            return keycode;
+        foreach( EKeyInput_PadDir paddir in Enum.GetValues( typeof( EKeyInput_PadDir ) ) ) {
+            if( paddir.ToString( ) != paddir_string ) continue;
+            return paddir;
         }
 
         return EKeyInput_PadDir.None;

@@ -80,7 +80,7 @@ public enum EBlockID {
 	Iron0 = 50, Iron1 = 51, Iron2 = 52, Iron3 = 53, Iron4 = 54,
 	Gold0 = 60, Gold1 = 61, Gold2 = 62, Gold3 = 63, Gold4 = 64,
 	Mithril0 = 70, Mithril1 = 71, Mithril2 = 72, Mithril3 = 73, Mithril4 = 74,
-	Uranus0 = 80, Uranus1 = 81, Uranus = 82, Uranus3 = 83, Uranus4 = 84,
+	Uranus0 = 80, Uranus1 = 81, Uranus2 = 82, Uranus3 = 83, Uranus4 = 84,
 	WallF1 = 100, WallF2 = 101, WallF3 = 102,
 	WallF1d = 103, WallF2d = 104, WallF3d = 105,
 	WallF1p = 110, WallF2p = 111, WallF3p = 112,

@@ -37,15 +37,14 @@ public class CIBDungeonDecoration {
 		return memento;
 	}
 	public Int32 set_memento( CIBDungeonStructure dec_parent, CMemento m ) {
-		Int32 size;
+		Int32 version;
 		Int32 ix = 0;
 		if( !valid_memento( m ) )	return	-1;
 
-		m.pop_data( out size	, ref ix );
+		m.pop_data( out version	, ref ix );
 		m.pop_data( out x	, ref ix );
 		m.pop_data( out y	, ref ix );
-		size = m.pop_int( ref ix );
-		blockid = (EBlockID)size;
+		blockid = (EBlockID)m.pop_int( ref ix );
 
 		parent = dec_parent;
 		return 0;

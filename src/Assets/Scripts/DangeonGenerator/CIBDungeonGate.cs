@@ -10,8 +10,8 @@ public class CIBDungeonGate {
 	Boolean			inner;
 	public Int32	dest = -1;
 
-	public CIBDungeonGate( CIBDungeonStructure path_parent, CMemento m ) {
-		this.set_memento( path_parent, m );
+	public CIBDungeonGate( CIBDungeonStructure gate_parent, CMemento m ) {
+		this.set_memento( gate_parent, m );
 	}
 	public CIBDungeonGate( CIBDungeonStructure	gate_parent, Boolean is_inner, Int32 floor ) {
 		inner = is_inner;
@@ -69,18 +69,18 @@ public class CIBDungeonGate {
 		return memento;
 	}
 	public Int32 set_memento( CIBDungeonStructure gate_parent, CMemento m ) {
-		Int32 size;
+		Int32 version;
 		Int32 i = 0;
 		if( !valid_memento( m ) )	return	-1;
 
-		m.pop_data( out size	, ref i );
-		if( size == 10000 ) {
+		m.pop_data( out version	, ref i );
+		if( version == 10000 ) {
 			m.pop_data( out x		, ref i );
 			m.pop_data( out y		, ref i );
 			m.pop_data( out roomid	, ref i );
 			m.pop_data( out inner	, ref i );
 			dest = -1;
-		} else if( size == 10001 ){
+		} else if( version == 10001 ){
 			m.pop_data( out x		, ref i );
 			m.pop_data( out y		, ref i );
 			m.pop_data( out roomid	, ref i );

@@ -169,7 +169,7 @@ public class CIBDungeonRoom {
 		return mnrs[index];
 	}
 	public Int32 y_mineral( Int32 index ) {
-		return (Int32)( this.y - 1 );
+		return this.y - 1;
 	}
 	public EBlockType mineral_id() {
 		return this.mnrid;
@@ -200,10 +200,10 @@ public class CIBDungeonRoom {
 		return memento;
 	}
 	public Int32 set_memento( CIBDungeonStructure room_parent, CMemento m ) {
-		Int32 size;
+		Int32 version;
 		Int32 i = 0;
 		if( !valid_memento( m ) )	return	-1;
-		m.pop_data( out size	, ref i );
+		m.pop_data( out version	, ref i );
 		m.pop_data( out roomid	, ref i );
 		m.pop_data( out is_node	, ref i );
 		m.pop_data( out is_rect	, ref i );

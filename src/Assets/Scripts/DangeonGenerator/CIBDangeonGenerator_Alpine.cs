@@ -191,14 +191,14 @@ public class CIBDangeonGenerator_Alpine : IIBDangeonGenerator {
 		mp[ ix, iy ] = 1;
 		mp[ ox, oy ] = 1;
 
-		for( Int32 iy = 0; iy < gene.height(); ++iy ) {
-		for( Int32 ix = 0; ix < gene.width(); ++ix ) {
+		for( Int32 y = 0; y < gene.height(); ++y ) {
+		for( Int32 x = 0; x < gene.width(); ++x ) {
 
-			EBlockID id = get_decoration_id( ix, iy, layer );
+			EBlockID id = get_decoration_id( x, y, layer );
 			if( id == EBlockID.NONE )
 				continue;
 
-			structure.pushback_decoration( ix, iy, id );
+			structure.pushback_decoration( x, y, id );
 		}
 		}
 

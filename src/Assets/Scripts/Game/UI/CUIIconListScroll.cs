@@ -270,14 +270,13 @@ public class CUIIconListScroll : MonoBehaviour, IUIUpDownBox_Notify
 		}
 		
 		RectTransform itemrect = goleft.GetComponent<RectTransform>();
-		Vector2 size = itemrect.sizeDelta;
-		Vector2 itemsize = new Vector2( size.x, itemrect.sizeDelta.y );
+		Vector2 itemsize = itemrect.sizeDelta;
 
 		itemheight = itemsize.y;
 					  
 		for ( int i = 1 ; i < itemnum ; i++ )
 		{
-			go = ( GameObject ) Instantiate( goleft );
+			go = Instantiate( goleft );
 			go.transform.SetParent( transform );
 			go.transform.position = new Vector3( goleft.transform.position.x, get_itemy(i) );
 			go.GetComponent<RectTransform>().sizeDelta = itemsize;

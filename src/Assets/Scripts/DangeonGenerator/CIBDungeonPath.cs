@@ -96,10 +96,10 @@ public class CIBDungeonPath {
 		return memento;
 	}
 	public Int32 set_memento( CIBDungeonStructure path_parent, CMemento m ) {
-		Int32 size;
+		Int32 version;
 		Int32 i = 0;
 		if( !valid_memento( m ) )	return	-1;
-		m.pop_data( out size		, ref i );
+		m.pop_data( out version		, ref i );
 		m.pop_data( out pathid		, ref i );
 		m.pop_data( out roomid_from	, ref i );
 		m.pop_data( out roomid_to	, ref i );

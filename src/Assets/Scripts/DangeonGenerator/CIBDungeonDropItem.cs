@@ -36,17 +36,17 @@ public class CIBDungeonDropItem {
 		memento.push_data( y		, ref i	);
 		return memento;
 	}
-	public Int32 set_memento( CIBDungeonStructure dec_parent, CMemento m ) {
-		Int32 size;
+	public Int32 set_memento( CIBDungeonStructure dropitem_parent, CMemento m ) {
+		Int32 version;
 		Int32 ix = 0;
 		if( !valid_memento( m ) )
 			return	-1;
-		m.pop_data( out size	, ref ix );
+		m.pop_data( out version	, ref ix );
 		m.pop_data( out objid	, ref ix );
 		m.pop_data( out x		, ref ix );
 		m.pop_data( out y		, ref ix );
 
-		parent = dec_parent;
+		parent = dropitem_parent;
 		return 0;
 	}
 	public Boolean valid_memento( CMemento m ) {
