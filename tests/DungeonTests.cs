@@ -192,11 +192,12 @@ public class DungeonTests
 		Assert.Equal(0, p.count_item(shield));
 		Assert.Equal(weapon, p.item_id(0));
 
-		// back in the dungeon: a step still walks
+		// back in the dungeon: a step still walks, unless a monster has come up into the only way on
 		int x = p.x();
 		int y = p.y();
-		go(h, key(open_dir(h)));
-		Assert.NotEqual(x + y * 1000, p.x() + p.y() * 1000);
+		EDirFlag d = open_dir(h);
+		go(h, key(d));
+		if (d != EDirFlag.NONE) Assert.NotEqual(x + y * 1000, p.x() + p.y() * 1000);
 	}
 
 	[Fact]
